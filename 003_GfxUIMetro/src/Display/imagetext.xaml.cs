@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+namespace GfxUIMetro.Display
+{
+    /// <summary>
+    /// Interaction logic for imagetext.xaml
+    /// </summary>
+    public partial class ImageText : UserControl
+    {
+        public ImageText()
+        {
+            InitializeComponent();
+        }
+    }
+}
