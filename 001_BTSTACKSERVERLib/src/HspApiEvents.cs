@@ -161,7 +161,10 @@ namespace BTSTACKSERVERLib
                         // releases it and nulls both fields.
                         if (count <= 1)
                         {
-                            Marshal.ReleaseComObject(m_ConnectionPoint);
+                            if (Marshal.IsComObject(m_ConnectionPoint))
+                            {
+                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                            }
                             m_ConnectionPoint = null;
                             m_aEventSinkHelpers = null;
                         }

@@ -114,7 +114,10 @@ namespace BTSTACKSERVERLib
                             // nulled, making the next add run Init.
                             if (count <= 1)
                             {
-                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                                if (Marshal.IsComObject(m_ConnectionPoint))
+                                {
+                                    Marshal.ReleaseComObject(m_ConnectionPoint);
+                                }
                                 m_ConnectionPoint = null;
                                 m_aEventSinkHelpers = null;
                             }

@@ -96,7 +96,10 @@ namespace BTSTACKSERVERLib
             // ReleaseComObject drops the runtime wrapper's reference to the connection point;
             // setting the field to null afterwards is what makes the next AdviseSink call Init
             // again.
-            Marshal.ReleaseComObject(m_ConnectionPoint);
+            if (Marshal.IsComObject(m_ConnectionPoint))
+            {
+                Marshal.ReleaseComObject(m_ConnectionPoint);
+            }
             m_ConnectionPoint = null;
             m_aEventSinkHelpers = null;
         }

@@ -89,7 +89,10 @@ namespace BTSTACKSERVERLib
                         // so the next add runs Init again.
                         if (count <= 1)
                         {
-                            Marshal.ReleaseComObject(m_ConnectionPoint);
+                            if (Marshal.IsComObject(m_ConnectionPoint))
+                            {
+                                Marshal.ReleaseComObject(m_ConnectionPoint);
+                            }
                             m_ConnectionPoint = null;
                             m_aEventSinkHelpers = null;
                         }

@@ -2,7 +2,7 @@
  * Lets .NET code subscribe with ordinary C# events to events raised by a COM object through its
  * connection point. The constructor keeps only a weak reference to the object's connection-point
  * container. The first add asks that container for one connection point. Every add then advises a
- * new sink helper and records it, with its cookie, in a list shared by all sixteen events. Each
+ * new sink helper and records it, with its cookie, in a list shared by all fifteen events. Each
  * remove finds the first helper holding an equal delegate, unadvises its cookie and drops it from
  * the list. When the last helper of any kind goes, the connection point is released and both
  * shared fields are nulled, so a later add starts over; every add and remove locks on the provider
@@ -26,7 +26,7 @@ namespace BTSTACKSERVERLib
         /// </summary>
         private System.Collections.ArrayList m_aEventSinkHelpers;
         /// <summary>
-        /// Shared by all sixteen events; null means no connection is open, which tells an add
+        /// Shared by all fifteen events; null means no connection is open, which tells an add
         /// accessor to call Init first.
         /// </summary>
         private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
@@ -143,7 +143,10 @@ namespace BTSTACKSERVERLib
                                     // Example: with one AcceptPhone helper listed, count is 1, so
                                     // the wrapper is released here and both fields are nulled; the
                                     // next add of any event runs Init again.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -212,7 +215,10 @@ namespace BTSTACKSERVERLib
                                     }
                                     // Reached only when count was 1, meaning the helper just
                                     // removed was the last subscription of any kind.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -276,7 +282,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     // Nulling the field after the release stops later accessors
                                     // from using the released wrapper; the next add sees null and
                                     // reopens the connection through Init.
@@ -343,7 +352,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     // Setting the list to null, not clearing it, makes later
                                     // removes exit at once and sends the next add through Init.
@@ -411,7 +423,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -479,7 +494,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -545,7 +563,10 @@ namespace BTSTACKSERVERLib
                                     // Reached only when this was the sole listed helper, so no
                                     // subscription of any other event still uses the connection
                                     // point.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -609,7 +630,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -674,7 +698,10 @@ namespace BTSTACKSERVERLib
                                     // Reached with count 1: the list held only this helper, so it
                                     // is now empty and is dropped together with the connection
                                     // point.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -740,7 +767,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -803,7 +833,10 @@ namespace BTSTACKSERVERLib
                                     // Example continued: removing b later sees count 1, so it
                                     // unadvises b, releases the connection point and nulls both
                                     // fields.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -864,7 +897,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     // Both fields are nulled while the lock is still held, so no
                                     // other accessor sees a released connection point alongside a
                                     // live list.
@@ -929,7 +965,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -989,7 +1028,10 @@ namespace BTSTACKSERVERLib
                                     {
                                         break;
                                     }
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
@@ -1054,7 +1096,10 @@ namespace BTSTACKSERVERLib
                                     // With a single listed GetPhoneBookLogs helper, removing it
                                     // leaves nothing advised, so the connection point is released
                                     // and the next add of any event starts again through Init.
-                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(this.m_ConnectionPoint))
+                                    {
+                                        System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                                    }
                                     this.m_ConnectionPoint = null;
                                     this.m_aEventSinkHelpers = null;
                                     break;
