@@ -86,14 +86,14 @@ namespace BTWUIExt
 				// Set findme
             BitmapImage bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();
-            bitmapImage.UriSource = new Uri("pack://application:,,/Resources/findme.ico", UriKind.RelativeOrAbsolute);
+            bitmapImage.UriSource = new Uri("pack://application:,,,/Resources/findme.ico", UriKind.RelativeOrAbsolute);
             bitmapImage.EndInit();
             iconFindMe.Source = bitmapImage;
 
             // Set ActiveSync
             BitmapImage bitmapImage1 = new BitmapImage();
             bitmapImage1.BeginInit();
-            bitmapImage1.UriSource = new Uri("pack://application:,,/Resources/activesync.ico", UriKind.RelativeOrAbsolute);
+            bitmapImage1.UriSource = new Uri("pack://application:,,,/Resources/activesync.ico", UriKind.RelativeOrAbsolute);
             bitmapImage1.EndInit();
             iconActiveSync.Source = bitmapImage1;
 
@@ -101,7 +101,7 @@ namespace BTWUIExt
             m_btwConfig.ODS(false, "MainWindow.ShowServiceIconsonUI y");
             BitmapImage bitmapImageRemoteHID = new BitmapImage();
             bitmapImageRemoteHID.BeginInit();
-            bitmapImageRemoteHID.UriSource = new Uri("pack://application:,,/Resources/hid_reg.ico", UriKind.RelativeOrAbsolute);
+            bitmapImageRemoteHID.UriSource = new Uri("pack://application:,,,/Resources/hid_reg.ico", UriKind.RelativeOrAbsolute);
             bitmapImageRemoteHID.EndInit();
             iconRemoteHid.Source = bitmapImageRemoteHID;
 
@@ -386,6 +386,7 @@ namespace BTWUIExt
             //
             string applicationAssemblyDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
             string appPath = Path.GetDirectoryName(applicationAssemblyDir);
+            Directory.CreateDirectory(appPath + "\\Resources\\");     // the bitmaps below are written here
             bool bRetVal = false;
 
             //
@@ -465,10 +466,10 @@ namespace BTWUIExt
 
                 bitmapImageDevice.BeginInit();
                 if (bRetVal == true)
-                    bitmapImageDevice.UriSource = new Uri("pack://application:,,/Resources/desktop_reg2.bmp", UriKind.RelativeOrAbsolute);
+                    bitmapImageDevice.UriSource = new Uri("pack://siteoforigin:,,,/Resources/desktop_reg2.bmp", UriKind.RelativeOrAbsolute);
                 else
                 {
-                        bitmapImageDevice.UriSource = new Uri("pack://application:,,/Resources/desktop_reg.bmp", UriKind.RelativeOrAbsolute);
+                        bitmapImageDevice.UriSource = new Uri("pack://siteoforigin:,,,/Resources/desktop_reg.bmp", UriKind.RelativeOrAbsolute);
                 }
 
                 bitmapImageDevice.EndInit();
@@ -485,7 +486,7 @@ namespace BTWUIExt
                 if (m_devType != BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_PROXIMITY_FOB)
                     bitmapImageDevice.UriSource = new Uri("pack://siteoforigin:,,," + "/Resources/" + strIconFilename + ".bmp", UriKind.RelativeOrAbsolute);
                 else
-                    bitmapImageDevice.UriSource = new Uri("pack://application:,,/Resources/Proximity_Fob_32x32.ico", UriKind.RelativeOrAbsolute);
+                    bitmapImageDevice.UriSource = new Uri("pack://application:,,,/Resources/Proximity_Fob_32x32.ico", UriKind.RelativeOrAbsolute);
 
                 bitmapImageDevice.EndInit();
                 this.imageBTDevice.Source = bitmapImageDevice;
@@ -499,7 +500,7 @@ namespace BTWUIExt
                 bitmapImageDevice = new BitmapImage();
 
                 bitmapImageDevice.BeginInit();
-                bitmapImageDevice.UriSource = new Uri("pack://application:,,/Resources/config.ico", UriKind.RelativeOrAbsolute);
+                bitmapImageDevice.UriSource = new Uri("pack://application:,,,/Resources/config.ico", UriKind.RelativeOrAbsolute);
                 bitmapImageDevice.EndInit();
                 this.imageConfigSettings.Source = bitmapImageDevice;
             }
@@ -629,7 +630,7 @@ namespace BTWUIExt
 
             if (m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_PROXIMITY_FOB)
             {
-                Uri iconUri = new Uri("pack://application:,,/Resources/Proximity_Fob_32x32.ico", UriKind.RelativeOrAbsolute);
+                Uri iconUri = new Uri("pack://application:,,,/Resources/Proximity_Fob_32x32.ico", UriKind.RelativeOrAbsolute);
                 this.Icon = BitmapFrame.Create(iconUri);
             }
             else
