@@ -443,8 +443,14 @@ namespace FDSetup
 
                 if (updated)
                 {
-                    SetupToLaunchVerifyTool();
+                    bool verifyReady = SetupToLaunchVerifyTool();
                     CreatePendingRestartKey();
+
+                    if (!verifyReady)
+                    {
+                        _showUpdate(Component.FDSetup, new UpdateStateEventArgs(UpdateState.DoneFailed));
+                        return;
+                    }
                 }
 
                 state = (updated) ? UpdateState.DonePassed : UpdateState.DoneFailed;
