@@ -123,10 +123,10 @@ namespace FDSetup
         {
             return Run(() =>
             {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(FDSetupKey))
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(FDSetupKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.ChangePermissions | RegistryRights.ReadKey))
                 {
                     RegistrySecurity security = new RegistrySecurity();
-                    security.SetSecurityDescriptorSddlForm(string.IsNullOrEmpty(sddl) ? RegistrySddl : sddl);
+                    security.SetSecurityDescriptorSddlForm(string.IsNullOrEmpty(sddl) ? RegistrySddl : sddl, AccessControlSections.Access);
                     key.SetAccessControl(security);
                 }
             });
@@ -153,7 +153,7 @@ namespace FDSetup
             return Run(() =>
             {
                 DirectorySecurity security = new DirectorySecurity();
-                security.SetSecurityDescriptorSddlForm(string.IsNullOrEmpty(sddl) ? FolderSddl : sddl);
+                security.SetSecurityDescriptorSddlForm(string.IsNullOrEmpty(sddl) ? FolderSddl : sddl, AccessControlSections.Access);
                 Directory.SetAccessControl(folder, security);
             });
         }
