@@ -83,7 +83,7 @@ namespace GfxUIMetro
             closeButton.Content = ServiceLibrary.Utils.LoadResource("WizardExit");
             if (closeButton.Content.Equals(""))
             {
-                closeButton.Visibility = Visibility.Visible;
+                closeButton.Visibility = Visibility.Collapsed;
             }
         }
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Globalization;
 
-using ColorUtils;
+using static GfxUIMetro.Display.ColorUtils;
 using ServiceLibrary;
 using GfxUIEL;
 
@@ -62,6 +62,7 @@ namespace GfxUIMetro.Display
             this.instanceColor = new ColorUtils.CColor();
             this.instanceColor.device = device;
             this.instanceColor.FillColorInfo();
+            SetSliderMinMaxValues();
 
             LoadRedOrAllColorValues();
 
@@ -157,17 +158,17 @@ namespace GfxUIMetro.Display
             lblColorBrightness.Content = ServiceLibrary.Utils.LoadResource("ColorBrightness");
             if (lblColorBrightness.Content.Equals(string.Empty))
             {
-                lblColorBrightness.Visibility = Visibility.Visible;
+                lblColorBrightness.Visibility = Visibility.Collapsed;
             }
             lblColorContrast.Content = ServiceLibrary.Utils.LoadResource("ColorContrast");
             if (lblColorContrast.Content.Equals(string.Empty))
             {
-                lblColorContrast.Visibility = Visibility.Visible;
+                lblColorContrast.Visibility = Visibility.Collapsed;
             }
             lblColorGamma.Content = ServiceLibrary.Utils.LoadResource("ColorGamma");
             if (lblColorGamma.Content.Equals(string.Empty))
             {
-                lblColorGamma.Visibility = Visibility.Visible;
+                lblColorGamma.Visibility = Visibility.Collapsed;
             }
         }
 

@@ -7,7 +7,7 @@ namespace GfxUIMetro.Display
 {
     public partial class ImageCentered : UserControl
     {
-        public string Name
+        public string ImageName
         {
             set { this.image.Name = value; }
         }

@@ -247,7 +247,7 @@ namespace GfxUIMetro.Display
                 RefreshTimer.Stop();
                 if (previousUILayout != UILayout)
                     bIsFirstTimeInitialize = false;
-                else
+                else if (bIsFirstTimeInitialize)
                     featureUserControlGrid.Children.Clear();
 
                 UpdateUI(bIsFirstTimeInitialize);
@@ -295,7 +295,7 @@ namespace GfxUIMetro.Display
         private void IdentifyButtonClicked()
         {
             Collection<IdentifyWindow> idWindows = new Collection<IdentifyWindow>();
-            for (int i = 0; i < MaxActiveDevices; i++)
+            for (int i = 0; i < displayTopology.ActiveTopology.PathInfo.Count; i++)
             {
                 CTopology SelectedTopology = displayTopology.SelectedTopology;
                 if (SelectedTopology.PathInfo[i].TargetDevice.U32DeviceID != 0 && SelectedTopology.PathInfo[i].EImpOrdinal != Imp_Ordinal.ORDINAL_NOT_DEFINED)
@@ -320,12 +320,16 @@ namespace GfxUIMetro.Display
                 wnd.Show();
             }
 
-            Thread.Sleep(3000);
-
-            foreach (IdentifyWindow wnd in idWindows)
+            DispatcherTimer closeTimer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 3) };
+            closeTimer.Tick += delegate
             {
-                wnd.Close();
-            }
+                closeTimer.Stop();
+                foreach (IdentifyWindow wnd in idWindows)
+                {
+                    wnd.Close();
+                }
+            };
+            closeTimer.Start();
         }
 
         private void UpdateUI(bool bIsFirstTimeInitialize)
@@ -356,7 +360,6 @@ namespace GfxUIMetro.Display
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            bIsFirstTimeInitialize = true;
             switch (msg)
             {
                 case 0x007E:
@@ -550,11 +553,11 @@ namespace GfxUIMetro.Display
 
         private void ClearModeLists()
         {
-            for (int i = 0; i < MainGrid.Children.Count; ++i)
+            for (int i = 0; i < parent.featureUserControlGrid.Children.Count; ++i)
             {
-                if (MainGrid.Children[i].GetType().Equals(typeof(FeatureUserControl)))
+                if (parent.featureUserControlGrid.Children[i].GetType().Equals(typeof(FeatureUserControl)))
                 {
-                    MainGrid.Children[i].Visibility = System.Windows.Visibility.Collapsed;
+                    parent.featureUserControlGrid.Children[i].Visibility = System.Windows.Visibility.Collapsed;
                 }
             }
         }

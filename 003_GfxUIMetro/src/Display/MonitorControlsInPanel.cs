@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using ServiceLibrary;
 using GfxUIMetro;
-using Utils;
-using ColorUtils;
+using static GfxUIMetro.Display.Utils;
+using static GfxUIMetro.Display.ColorUtils;
 
 namespace GfxUIMetro.Display
 {
@@ -192,7 +192,7 @@ namespace GfxUIMetro.Display
 
         public virtual void AlignModeListControls()
         {
-            if (Features.refreshrate == currentFeature)
+            if (Features.Display == currentFeature)
             {
                 OneModeListControl(monitorModeListArray[SelectedDevice()].ModeListUserControl, monitorModeListArray[SelectedDevice()].ColorUserControl, monitorModeListArray[SelectedDevice()].DeviceID);
             }
@@ -239,7 +239,7 @@ namespace GfxUIMetro.Display
         {
             bool bWasSPSD = Monitor.CurrentSelectedOpMode.IsSPSD;
 
-            var currentlyActiveMonitors = Utils.Utils.GetActiveMonitorsFrom(monitorModeListArray);
+            var currentlyActiveMonitors = Utils.GetActiveMonitorsFrom(monitorModeListArray);
             foreach (var monitor in currentlyActiveMonitors)
             {
                 monitor.SetOpModeAndMakeActiveIfInactive(opMode, bWasSPSD);
@@ -247,7 +247,7 @@ namespace GfxUIMetro.Display
 
             {
                 bool bHasMadeDeviceActive = false;
-                var currentlyInactiveMonitors = Utils.Utils.GetInactiveMonitorsFrom(monitorModeListArray);
+                var currentlyInactiveMonitors = Utils.GetInactiveMonitorsFrom(monitorModeListArray);
                 if (0 < currentlyInactiveMonitors.Length)
                 {
                     foreach (CDevice cDevice in displayTopology.LastActiveDeviceID)
@@ -325,7 +325,7 @@ namespace GfxUIMetro.Display
             cTopology.PathInfo[targetIndex].currentMode.U16HzRes = cTopology.PathInfo[sourceIndex].currentMode.U16HzRes;
             cTopology.PathInfo[targetIndex].currentMode.U16VtRes = cTopology.PathInfo[sourceIndex].currentMode.U16VtRes;
             cTopology.PathInfo[targetIndex].currentMode.U16Rotation = cTopology.PathInfo[sourceIndex].currentMode.U16Rotation;
-            Utils.Utils.PositionTargetPathNextToSource(cTopology.PathInfo[targetIndex], cTopology.PathInfo[sourceIndex]);
+            Utils.PositionTargetPathNextToSource(cTopology.PathInfo[targetIndex], cTopology.PathInfo[sourceIndex]);
         }
 
         public void UpdatePrimaryAndDeviceSelection()

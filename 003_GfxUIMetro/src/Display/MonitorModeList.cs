@@ -3,7 +3,7 @@ namespace GfxUIMetro.Display
     using System.Windows;
     using System.Windows.Controls;
     using GfxUIMetro.Media;
-    using Utils;
+    using static Utils;
 
     public class MonitorModeList
     {
@@ -128,7 +128,7 @@ namespace GfxUIMetro.Display
 
         public void Show(Features featureToShow)
         {
-            if (featureToShow == Features.modelist)
+            if (featureToShow == Features.Display)
                 this.mcipParent.OneModeListControl(this.ModeListUserControl, this.ColorUserControl, this.DeviceID);
             else if (featureToShow == Features.color)
                 this.mcipParent.OneModeListControl(this.ColorUserControl, this.ModeListUserControl, this.DeviceID);

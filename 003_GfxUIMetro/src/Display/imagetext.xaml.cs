@@ -9,6 +9,7 @@ namespace GfxUIMetro.Display
         public ImageText()
         {
             InitializeComponent();
+            DataContext = new ImageTextViewModel();
         }
     }
 }
