@@ -298,7 +298,7 @@ namespace GfxUIMetro.Options
                                 // Preset before the connector query; the text chosen by the query
                                 // then replaces this value.
                                 information.ReportInfo[information.nDisplays].strConnectorInfo = strReportNotAvailable;
-                                information.ReportInfo[information.nDisplays].strConnectorInfo = strReportNotAvailable;
+                                information.DisplayInfo[information.nDisplays].strConnectorInfo = strNotAvailable;
                                 // The connector query is keyed by the same single-bit device ID.
                                 connector.DisplayDev.U32DeviceID = (uint)count;
                                 bool connect = information.dispInfo.GetConnectorInfo(ref connector);
@@ -481,13 +481,11 @@ namespace GfxUIMetro.Options
                                 }
                                 else
                                 {
-                                    // When no size is found, only the ReportInfo sizes are set;
-                                    // the DisplayInfo sizes keep whatever that slot held before.
                                     information.ReportInfo[information.nDisplays].strHorSize = strReportNotAvailable;
-                                    information.ReportInfo[information.nDisplays].strHorSize = strReportNotAvailable;
+                                    information.DisplayInfo[information.nDisplays].strHorSize = strNotAvailable;
 
                                     information.ReportInfo[information.nDisplays].strVerSize = strReportNotAvailable;
-                                    information.ReportInfo[information.nDisplays].strVerSize = strReportNotAvailable;
+                                    information.DisplayInfo[information.nDisplays].strVerSize = strNotAvailable;
                                 }
 
                                 // DPMS Support/Not supported
@@ -1021,12 +1019,11 @@ namespace GfxUIMetro.Options
                 RegistryKey systemReadSubkey = null;
 
                 // The same path is opened read-only under the current user and the local machine.
-                // Both keys must exist for the lookup below; if either is missing, every hotkey
-                // falls back to its default.
+                // If neither key exists, every hotkey falls back to its default.
                 userReadSubkey = Registry.CurrentUser.OpenSubKey(@"Software\Intel\Display\igfxcui\hkcmd\resources");
                 systemReadSubkey = Registry.LocalMachine.OpenSubKey(@"Software\Intel\Display\igfxcui\hkcmd\resources");
 
-                if (((null != userReadSubkey) && (null != systemReadSubkey)))
+                if (((null != userReadSubkey) || (null != systemReadSubkey)))
                 {
                     for (uint i = 0; i < HOTKEY_COUNT; i++)
                     {
@@ -1034,7 +1031,7 @@ namespace GfxUIMetro.Options
                         // then the default. The (String) cast throws for a value of another type,
                         // and nothing in this method catches it.
                         string strValueName = userSettings.MapToCustomizationSupportedStrings(userSettings.HotKeyStringName(i));
-                        object objValue = userReadSubkey.GetValue(strValueName);
+                        object objValue = (null != userReadSubkey) ? userReadSubkey.GetValue(strValueName) : null;
 
                         if (objValue != null)
                         {
@@ -1042,7 +1039,7 @@ namespace GfxUIMetro.Options
                         }
                         else
                         {
-                            objValue = systemReadSubkey.GetValue(strValueName);
+                            objValue = (null != systemReadSubkey) ? systemReadSubkey.GetValue(strValueName) : null;
 
                             if (objValue != null)
                             {
