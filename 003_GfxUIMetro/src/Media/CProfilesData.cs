@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using GfxUIMetro.Utils;
 using ServiceLibrary.HelperClasses;
 using ServiceLibrary;
 

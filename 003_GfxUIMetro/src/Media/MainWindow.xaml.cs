@@ -275,6 +275,7 @@ namespace GfxUIMetro.Media
 
         private void OnHome()
         {
+            Profile.DetectMediaProfileChangesDuringAppClose();
             OnCancel();
 
             AbortMediaLivePreviewThread();
@@ -293,6 +294,7 @@ namespace GfxUIMetro.Media
 
         private void CloseButtonClicked(object sender, RoutedEventArgs e)
         {
+            Profile.DetectMediaProfileChangesDuringAppClose();
             App.homeWindow.CloseButtonClicked(sender, e);
             OnClose();
         }
@@ -390,7 +392,7 @@ namespace GfxUIMetro.Media
             }
             
             profileSelector.Content = Utils.LoadResource("MediaProfileButton") + " >>";
-            if (profileSelector.Content.Equals(">>"))
+            if (profileSelector.Content.Equals(" >>"))
             {
                 profileSelector.Visibility = Visibility.Collapsed;
             }
@@ -538,6 +540,7 @@ namespace GfxUIMetro.Media
                     brightnessValueLabel.Content = sliderMediaColorBrightness.Value.ToString("n2", CurrentCulture);
                     m_MediaData.cColor.sdBrightness.fValue = sliderMediaColorBrightness.Value;
                     SetMediaData();
+                    Profile.UpdateDirtyBitForMediaProfiles(true);
                     UpdateLivePreviewWindow();
                 }
             }
@@ -564,6 +567,7 @@ namespace GfxUIMetro.Media
                     contrastValueLavel.Content = sliderMediaColorContrast.Value.ToString("n2", CurrentCulture);
                     m_MediaData.cColor.sdContrast.fValue = sliderMediaColorContrast.Value;
                     SetMediaData();
+                    Profile.UpdateDirtyBitForMediaProfiles(true);
                     UpdateLivePreviewWindow();
                 }
             }
@@ -585,6 +589,7 @@ namespace GfxUIMetro.Media
                     hueValueLabel.Content = sliderMediaColorHue.Value.ToString("n2", CurrentCulture);
                     m_MediaData.cColor.sdHue.fValue = sliderMediaColorHue.Value;
                     SetMediaData();
+                    Profile.UpdateDirtyBitForMediaProfiles(true);
                     UpdateLivePreviewWindow();
                 }
             }
@@ -606,6 +611,7 @@ namespace GfxUIMetro.Media
                     saturationValueLabel.Content = sliderMediaColorSaturation.Value.ToString("n2", CurrentCulture);
                     m_MediaData.cColor.sdSaturation.fValue = sliderMediaColorSaturation.Value;
                     SetMediaData();
+                    Profile.UpdateDirtyBitForMediaProfiles(true);
                     UpdateLivePreviewWindow();
                 }
             }
@@ -772,12 +778,12 @@ namespace GfxUIMetro.Media
             switch (pageNumber)
             {
                 case 0:
-                    encoder.Frames.Add(BitmapFrame.Create(new Uri("pack://application:,,/GfxRes;component/Resources/Images/360x360_balloons.bmp"), BitmapCreateOptions.None, BitmapCacheOption.None));
+                    encoder.Frames.Add(BitmapFrame.Create(new Uri("pack://application:,,,/GfxRes;component/Resources/Images/360x360_balloons.bmp"), BitmapCreateOptions.None, BitmapCacheOption.None));
                     encoder.Save(ms);
                     wallPaper = new System.Drawing.Bitmap(ms);
                     break;
                 case 1:
-                    encoder.Frames.Add(BitmapFrame.Create(new Uri("pack://application:,,/GfxRes;component/Resources/Images/360x360_girl.bmp"), BitmapCreateOptions.None, BitmapCacheOption.None));
+                    encoder.Frames.Add(BitmapFrame.Create(new Uri("pack://application:,,,/GfxRes;component/Resources/Images/360x360_girl.bmp"), BitmapCreateOptions.None, BitmapCacheOption.None));
                     encoder.Save(ms);
                     wallPaper = new System.Drawing.Bitmap(ms);
                     break;
@@ -956,6 +962,7 @@ namespace GfxUIMetro.Media
         {
             if (App.homeWindow.isClosedProgramatically == false)
             {
+                Profile.DetectMediaProfileChangesDuringAppClose();
                 OnCancel();
                 AbortMediaLivePreviewThread();
                 System.Threading.Thread.Sleep(200);

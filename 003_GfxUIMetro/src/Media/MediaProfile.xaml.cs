@@ -25,6 +25,10 @@ namespace GfxUIMetro.Media
             wndParent = mediaWindow;
             if (wndParent.profileSelector.Visibility == Visibility.Visible)
             {
+                wndParent.mediaProfilesSelector.comboProfileSelector.SelectionChanged += ComboProfileSelectorSelectionChanged;
+                wndParent.mediaProfilesSelector.buttonSaveProfile.Click += ButtonSaveProfileClicked;
+                wndParent.mediaProfilesSelector.menuItemRenameProfile.Click += MenuItemRenameProfileClicked;
+                wndParent.mediaProfilesSelector.menuItemDeleteProfile.Click += MenuItemDeleteProfileClicked;
                 UpdateMediaProfilesCombo();
                 wndParent.radioButtonCurrentSettings.IsChecked = true;
                 if (LastSelectedMediaProfileName != null) {
@@ -50,6 +54,8 @@ namespace GfxUIMetro.Media
                 wndParent.radioButtonVividColors.IsChecked = true;
             else if (profileName.Equals("Current Settings"))
                 wndParent.radioButtonCurrentSettings.IsChecked = true;
+            else
+                wndParent.mediaProfilesSelector.comboProfileSelector.SelectedItem = profileName;
         }
         private string GetSelectedProfile() 
         {
@@ -72,6 +78,10 @@ namespace GfxUIMetro.Media
             else if (wndParent.radioButtonVividColors.IsChecked == true)
             {
                 return ServiceLibrary.Utils.LoadResource("MediaColorProfileVividColors");
+            }
+            else if (wndParent.mediaProfilesSelector.comboProfileSelector.SelectedItem != null)
+            {
+                return wndParent.mediaProfilesSelector.comboProfileSelector.SelectedItem.ToString();
             }
             return null;
         }
@@ -136,7 +146,10 @@ namespace GfxUIMetro.Media
                 try
                 {
                     String[] mediaProfilesList = GetProfilesList();
-                    
+                    string selectedProfile = GetSelectedProfile();
+                    wndParent.mediaProfilesSelector.comboProfileSelector.ItemsSource = mediaProfilesList;
+                    ShowProfileInCombo(selectedProfile);
+
                     foreach (String item in mediaProfilesList)
                     {                        
                         if (item.Equals("Brighten Movie"))
@@ -375,7 +388,7 @@ namespace GfxUIMetro.Media
             wndParent.sliderMediaColorSaturation.LargeChange = wndParent.m_MediaData.cColor.sdSaturation.fStep;
             wndParent.sliderMediaColorSaturation.SmallChange = wndParent.m_MediaData.cColor.sdSaturation.fStep;
             wndParent.sliderMediaColorSaturation.IsSnapToTickEnabled = true;
-            if (profilesData.mediaSettings.IsPresetProfile)
+            if (profilesData.mediaSettings.IsPresetProfile || IsUserProfile(profilesData.profileName))
             {
                 wndParent.cbMediaCEProcAmpOptions.IsChecked = true;
                 wndParent.sliderMediaColorBrightness.Value = mediaData.cColor.sdBrightness.fValue;
@@ -773,7 +786,7 @@ namespace GfxUIMetro.Media
                         if (selectedProfile != null && CompareMediaProfiledataWithCurData(selectedProfile) &&
                             selectedProfile != ServiceLibrary.Utils.LoadResource("ProfileComboDefault") && !IsSystemProfile(selectedProfile))
                         {
-                            GfxMessageBoxResult result = GfxMessageBoxControl.ShowDialogMe((MainWindow)Application.Current.MainWindow, WindowStartupLocation.CenterOwner,
+                            GfxMessageBoxResult result = GfxMessageBoxControl.ShowDialogMe(wndParent, WindowStartupLocation.CenterOwner,
                                                       ServiceLibrary.Utils.LoadResource("ProfilesSaveConfirmationMessage"), ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                       GfxMessageBoxImage.Warning, GfxMessageBoxButton.YesNo, false);
                             if (GfxMessageBoxResult.Yes == result)
@@ -929,6 +942,7 @@ namespace GfxUIMetro.Media
 
         public void RadioButtonSelectionChanged()
         {
+            ShowProfileInCombo(GetSelectedProfile());
             if (!IsInternalUpdate)
             {
                 string selectedProfile = GetSelectedProfile();
@@ -945,6 +959,78 @@ namespace GfxUIMetro.Media
                     }
 
                     UpdateMediaProfileDatatoUI(curProfilesData);
+                }
+            }
+        }
+
+        private void ShowProfileInCombo(string profileName)
+        {
+            Boolean isInternalUpdate = IsInternalUpdate;
+            IsInternalUpdate = true;
+            wndParent.mediaProfilesSelector.comboProfileSelector.SelectedItem = profileName;
+            IsInternalUpdate = isInternalUpdate;
+        }
+
+        private void ComboProfileSelectorSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            string selectedProfile = wndParent.mediaProfilesSelector.comboProfileSelector.SelectedItem as string;
+            Boolean isUserProfile = (selectedProfile != null) && IsUserProfile(selectedProfile);
+
+            // Rename and Delete work on user profiles only
+            wndParent.mediaProfilesSelector.menuItemRenameProfile.IsEnabled = isUserProfile;
+            wndParent.mediaProfilesSelector.menuItemDeleteProfile.IsEnabled = isUserProfile;
+
+            if (!IsInternalUpdate && selectedProfile != null)
+            {
+                if (isUserProfile)
+                {
+                    wndParent.radioButtonCurrentSettings.IsChecked = false;
+                    wndParent.radioButtonBrightenMovie.IsChecked = false;
+                    wndParent.radioButtonDarkenMovie.IsChecked = false;
+                    wndParent.radioButtonDefaultProfile.IsChecked = false;
+                    wndParent.radioButtonVividColors.IsChecked = false;
+                    UpdateMediaProfileDatatoUI(GetMediaProfileData(selectedProfile));
+                }
+                else
+                {
+                    SelectProfile(selectedProfile);
+                }
+            }
+        }
+
+        private void ButtonSaveProfileClicked(object sender, RoutedEventArgs e)
+        {
+            ValidateAndCreateNewMediaProfile();
+        }
+
+        private void MenuItemRenameProfileClicked(object sender, RoutedEventArgs e)
+        {
+            ValidateAndRenameMediaProfile();
+        }
+
+        private void MenuItemDeleteProfileClicked(object sender, RoutedEventArgs e)
+        {
+            ValidateAndDeleteMediaProfile();
+        }
+
+        private void ValidateAndDeleteMediaProfile()
+        {
+            string profileName = GetSelectedProfile();
+            if (profileName != null && IsUserProfile(profileName))
+            {
+                GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(wndParent, WindowStartupLocation.CenterOwner, ServiceLibrary.Utils.LoadResource("ProfilesDeleteConfirmationMessage"),
+                                          ServiceLibrary.Utils.LoadResource("ApplicationName"), GfxMessageBoxImage.Warning, GfxMessageBoxButton.YesNo, false);
+                if (GfxMessageBoxResult.Yes == msgResult)
+                {
+                    wndParent.m_gfxFunc.m_builder.profilesData.uiProfileCategory = (uint)Utils.CUI_PROFILE_CATEGORY.PROF_CATEGORY_MEDIA;
+                    wndParent.m_gfxFunc.m_builder.profilesData.uiProfileOps = (uint)Utils.CUI_PROFILE_OPS.PROF_OPS_DELETE;
+                    wndParent.m_gfxFunc.m_builder.profilesData.mediaSettings.uiProfilePreference = (uint)Utils.CUI_PROFILE_PREFERENCE.PROF_PREF_USER_DEFINED;
+                    wndParent.m_gfxFunc.m_builder.profilesData.profileName = profileName;
+
+                    wndParent.m_gfxFunc.m_builder.profilesData.IsServiceReq = 2;
+                    wndParent.m_gfxFunc.m_builder.profilesData.ProfilesInstance = wndParent.m_gfxFunc.m_builder.profilesData;
+                    UpdateMediaProfilesCombo();
+                    wndParent.radioButtonCurrentSettings.IsChecked = true;
                 }
             }
         }

@@ -52,6 +52,14 @@ namespace GfxUIMetro.Power
             ChipsetInfo
         }
 
+        /* Request codes for IsServiceReq */
+        public enum ServiceGetSet
+        {
+            CPOWERSERV_DEFAULT = 0,
+            CPOWERSERV_GET,
+            CPOWERSERV_SET
+        }
+
         public delegate void StateChangedDelegate( object aService );
         event StateChangedDelegate StateChanged;
         public event StateChangedDelegate StatesChanged
