@@ -15,21 +15,10 @@ namespace BtStackServer
 {
     public sealed class EventSource : IConnectionPointContainer
     {
-        // COM's CONNECT_E_NOCONNECTION and CONNECT_E_ADVISELIMIT.
+        // COM's CONNECT_E_NOCONNECTION.
         internal const int NoConnection = unchecked((int)0x80040200);
-        internal const int AdviseLimit = unchecked((int)0x80040201);
 
         private readonly Dictionary<Guid, ConnectionPoint> m_points = new Dictionary<Guid, ConnectionPoint>();
-        private readonly int m_maxConnections;
-
-        /// <summary>
-        /// maxConnections caps the sinks one connection point accepts; Advise past it fails with
-        /// CONNECT_E_ADVISELIMIT, as a real connection point with a limit does.
-        /// </summary>
-        public EventSource(int maxConnections = int.MaxValue)
-        {
-            m_maxConnections = maxConnections;
-        }
 
         public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP)
         {
@@ -37,7 +26,7 @@ namespace BtStackServer
             {
                 if (!m_points.TryGetValue(riid, out ConnectionPoint point))
                 {
-                    point = new ConnectionPoint(m_maxConnections);
+                    point = new ConnectionPoint();
                     m_points.Add(riid, point);
                 }
                 ppCP = point;
@@ -74,13 +63,7 @@ namespace BtStackServer
         private sealed class ConnectionPoint : IConnectionPoint
         {
             private readonly Dictionary<int, object> m_sinks = new Dictionary<int, object>();
-            private readonly int m_maxConnections;
             private int m_lastCookie;
-
-            public ConnectionPoint(int maxConnections)
-            {
-                m_maxConnections = maxConnections;
-            }
 
             public Dictionary<int, object> Snapshot()
             {
@@ -94,10 +77,6 @@ namespace BtStackServer
             {
                 lock (m_sinks)
                 {
-                    if (m_sinks.Count >= m_maxConnections)
-                    {
-                        throw new COMException("Advise limit reached", AdviseLimit);
-                    }
                     pdwCookie = ++m_lastCookie;
                     m_sinks.Add(pdwCookie, pUnkSink);
                 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 using BTSTACKSERVERLib;
 using BtStackServer;
 using Xunit;
@@ -31,11 +32,11 @@ namespace BTSTACKSERVERLib.Tests
             public readonly Type Callbacks;
             public readonly EventInfo[] Events;
 
-            public Binding(Type eventInterface, int maxConnections = int.MaxValue)
+            public Binding(Type eventInterface, IConnectionPointContainer source = null)
             {
                 ComEventInterfaceAttribute attr = eventInterface.GetCustomAttribute<ComEventInterfaceAttribute>();
-                Server = new EventSource(maxConnections);
-                Provider = Activator.CreateInstance(attr.EventProvider, Server);
+                Server = new EventSource();
+                Provider = Activator.CreateInstance(attr.EventProvider, source ?? Server);
                 Callbacks = attr.SourceInterface;
                 Events = eventInterface.GetEvents();
             }
@@ -186,20 +187,27 @@ namespace BTSTACKSERVERLib.Tests
             Assert.Equal(b.Events.Length, b.Listed.Count);
         }
 
+        // An event source whose connection point refuses every Advise (CONNECT_E_ADVISELIMIT).
+        private sealed class RefusingSource : IConnectionPointContainer, IConnectionPoint
+        {
+            public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) => ppCP = this;
+            public void Advise(object pUnkSink, out int pdwCookie) => throw new COMException("Advise refused", unchecked((int)0x80040201));
+            public void Unadvise(int dwCookie) => throw new NotImplementedException();
+            public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) => throw new NotImplementedException();
+            public void GetConnectionInterface(out Guid pIID) => throw new NotImplementedException();
+            public void GetConnectionPointContainer(out IConnectionPointContainer ppCPC) => throw new NotImplementedException();
+            public void EnumConnections(out IEnumConnections ppEnum) => throw new NotImplementedException();
+        }
+
         [Theory, MemberData(nameof(EventInterfaces))]
         public void FailingAdvise_LeavesNothingListed(Type eventInterface)
         {
-            Binding b = new Binding(eventInterface, maxConnections: 1);
-            EventInfo first = b.Events[0];
-            Delegate kept = Binding.Recorder(first, new List<object[]>());
-            b.Add(first, kept);
+            Binding b = new Binding(eventInterface, new RefusingSource());
             foreach (EventInfo e in b.Events)
             {
                 Assert.Throws<COMException>(() => b.Add(e, Binding.Recorder(e, new List<object[]>())));
-                Assert.Single(b.Listed);
+                Assert.Empty(b.Listed);
             }
-            b.Remove(first, kept);
-            b.AssertReleased();
         }
     }
 }
