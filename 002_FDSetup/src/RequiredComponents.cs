@@ -18,7 +18,7 @@ namespace FDSetup
         public string HpqFlashExePath { get; private set; }
         public string PackagePath { get; private set; }
         public string IntelSetupExePath { get; private set; }
-        public string IntelConfigXMLPath { get; private set; }
+        public string ConfigXMLPath { get; private set; }
         public string FDIVersionFilePath { get; private set; }
         public string FDVerifySvcFilePath { get; private set; }
         public string FDManifestFilePath { get; private set; }
@@ -38,7 +38,7 @@ namespace FDSetup
             HpqFlashExePath = SystemBIOSPath + "HpqFlash.exe";
             PackagePath = "Drivers" + Path.DirectorySeparatorChar;
             IntelSetupExePath = PackagePath + "Setup.exe";
-            IntelConfigXMLPath = PackagePath + "Config.xml";
+            ConfigXMLPath = PackagePath + "Config.xml";
             FDIVersionFilePath = "FDIVersion.dll";
             FDVerifySvcFilePath = "FDVerifySvc.exe";
             FDManifestFilePath = "FDManifest.exe";
@@ -47,7 +47,7 @@ namespace FDSetup
         }
 
         public bool IntelSetupExeExists { get { return File.Exists(AppPath + IntelSetupExePath); } }
-        public bool IntelConfigXMLExists { get { return File.Exists(AppPath + IntelConfigXMLPath); } }
+        public bool IntelConfigXMLExists { get { return File.Exists(AppPath + ConfigXMLPath); } }
         public bool HpqFlashExeExists { get { return File.Exists(AppPath + HpqFlashExePath); } }
         public bool FDIVersionFileExists { get { return File.Exists(AppPath + FDIVersionFilePath); } }
         public bool FDVerifySvcFileExists { get { return File.Exists(AppPath + FDVerifySvcFilePath); } }

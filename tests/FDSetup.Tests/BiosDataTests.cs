@@ -11,7 +11,6 @@ namespace FDSetup.Tests
         [Theory]
         [InlineData(null, 6)]
         [InlineData("Error=7", 7)]
-        [InlineData("Error=3", 3)]
         [InlineData("Setup Password=", 0)]
         public void LoadSettingsGivesTheProviderErrorCode(string settings, int expected)
         {

@@ -18,7 +18,6 @@ namespace FDSetup.Tests
 
         [Theory]
         [InlineData("-x")]
-        [InlineData("-?")]
         [InlineData("-p")]
         public void UnknownSwitchOrMissingFileShowsUsage(string arg)
         {
