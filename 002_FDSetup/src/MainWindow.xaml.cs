@@ -1270,6 +1270,7 @@ namespace FDSetup
                     // Delete Run registry and verifying files if the service failed to install.
                     verify.DeleteFDSetupRunKey();
                     verify.DeleteFDSetupFolder();
+                    verify.SetVerifyInProgressValue(Boolean.FalseString);
                 }
                 
             }
