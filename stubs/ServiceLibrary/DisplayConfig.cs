@@ -57,7 +57,7 @@ namespace ServiceLibrary
             configs.AvailableViewTypesList.Clear();
             foreach (eViewType viewType in new[] { eViewType.DISPLAY_DESKTOP_DDC_CLONE, eViewType.DISPLAY_DESKTOP_EXTENDED })
             {
-                CAvailableConfigs.CAvailableViewType available = new CAvailableConfigs.CAvailableViewType { ViewType = viewType };
+                CAvailableConfigs.CAvailableViewType available = new CAvailableConfigs.CAvailableViewType();
                 for (int n = viewType == eViewType.DISPLAY_DESKTOP_EXTENDED ? 2 : 1; n <= max; n++, views++)
                     available.AvailableViewsList.Add(new CAvailableConfigs.CAvailableView { u16NActiveDevices = (ushort)n });
                 configs.AvailableViewTypesList.Add(available);
@@ -68,7 +68,7 @@ namespace ServiceLibrary
         /// <summary>The active paths only, ordered by ordinal.</summary>
         public bool GetConfiguration(ref CTopology topology)
         {
-            CTopology active = CTopology.DeepCopy(FakeDriver.ActiveTopology());
+            CTopology active = CTopology.DeepCopy(FakeDriver.Active);
             topology.OpMode.ViewType = active.OpMode.ViewType;
             topology.OpMode.U16NActiveDevices = active.OpMode.U16NActiveDevices;
             topology.PathInfo.Clear();
@@ -81,7 +81,7 @@ namespace ServiceLibrary
         /// <summary>One DispCfg entry per active display in ordinal order; the rest have device 0.</summary>
         public bool GetConfiguration(ref CSystemConfig config)
         {
-            CTopology active = FakeDriver.ActiveTopology();
+            CTopology active = FakeDriver.Active;
             config.OpMode.ViewType = active.OpMode.ViewType;
             config.OpMode.U16NActiveDevices = active.OpMode.U16NActiveDevices;
             for (int i = 0; i < config.DispCfg.Length; i++)

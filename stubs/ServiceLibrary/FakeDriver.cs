@@ -3,7 +3,7 @@
 // most three active at once; at start the panel (primary) and the HDMI monitor form an extended
 // desktop and the DisplayPort monitor is connected but off. Every ServiceLibrary class reads and
 // writes this state, so what one call sets the next call reads back. Reset() restores the start
-// state (for tests); ConnectedDevices and Registry may be changed to model another machine.
+// state (for tests).
 using System.Collections.Generic;
 
 namespace ServiceLibrary
@@ -16,9 +16,9 @@ namespace ServiceLibrary
         internal const int MaxActiveDevices = 3;
 
         /// <summary>Bit mask of the connected displays (CRT bits 0-3, TV 4-7, DFP 8-11, LFP 12-15).</summary>
-        public static uint ConnectedDevices;
+        internal static uint ConnectedDevices;
         /// <summary>The driver's registry values read by Settings.GetDriverRegDWORD.</summary>
-        public static readonly Dictionary<string, uint> Registry = new Dictionary<string, uint>();
+        internal static readonly Dictionary<string, uint> Registry = new Dictionary<string, uint>();
 
         internal static readonly List<FakeDisplay> Displays = new List<FakeDisplay>();
         internal static CTopology Active;
@@ -89,30 +89,6 @@ namespace ServiceLibrary
             path.Position.IRight = left + mode.HzRes;
             path.Position.IBottom = mode.VtRes;
             return path;
-        }
-
-        /// <summary>
-        /// The active topology without displays that are no longer connected: the others move up
-        /// in ordinal, and with none left the first connected display runs alone at its optimal mode.
-        /// </summary>
-        internal static CTopology ActiveTopology()
-        {
-            if (Active.PathInfo.RemoveAll(p => Find(p.TargetDevice.U32DeviceID) == null) > 0)
-            {
-                Active.PathInfo.Sort((a, b) => a.EImpOrdinal.CompareTo(b.EImpOrdinal));
-                FakeDisplay first = Displays.Find(d => Find(d.Id) != null);
-                if (Active.PathInfo.Count == 0 && first != null)
-                {
-                    Active.PathInfo.Add(NewPath(first, Imp_Ordinal.IMP_PRIMARY, 0));
-                }
-                for (int i = 0; i < Active.PathInfo.Count; i++)
-                    Active.PathInfo[i].EImpOrdinal = (Imp_Ordinal)(i + 1);
-                Active.U32NumOfPaths = (uint)Active.PathInfo.Count;
-                Active.OpMode.U16NActiveDevices = (ushort)Active.PathInfo.Count;
-                if (Active.PathInfo.Count <= 1)
-                    Active.OpMode.ViewType = eViewType.Clone;
-            }
-            return Active;
         }
 
         /// <summary>The connected display with this single-bit id, or null.</summary>

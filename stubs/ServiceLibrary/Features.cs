@@ -43,7 +43,7 @@ namespace ServiceLibrary
         public static bool GetDDCRotationSettings(ref CDDCRotationOptions options)
         {
             uint[] caps = new uint[4];
-            foreach (CPathInfo path in FakeDriver.ActiveTopology().PathInfo)
+            foreach (CPathInfo path in FakeDriver.Active.PathInfo)
             {
                 FakeDisplay display = FakeDriver.Find(path.TargetDevice.U32DeviceID);
                 if (display != null)

@@ -246,7 +246,6 @@ namespace ServiceLibrary
 
         public class CAvailableViewType
         {
-            public eViewType ViewType;
             public List<CAvailableView> AvailableViewsList = new List<CAvailableView>();
         }
 
