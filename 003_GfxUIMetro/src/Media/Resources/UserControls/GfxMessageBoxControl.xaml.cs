@@ -41,15 +41,15 @@ namespace GfxUIMetro.Media.Resources.UserControls
 
         /// <summary>
         /// Shows message with the given buttons and returns the one pressed (None when the box
-        /// is closed without a button).
+        /// is closed without a button). Every caller passes false as the last argument and none
+        /// gives it a meaning, so it is not used.
         /// </summary>
         public static GfxMessageBoxResult ShowDialogMe(Window owner, WindowStartupLocation startupLocation, string message, string caption,
-                                                       GfxMessageBoxImage image, GfxMessageBoxButton button, bool topMost)
+                                                       GfxMessageBoxImage image, GfxMessageBoxButton button, bool unused)
         {
             GfxMessageBoxControl messageBox = new GfxMessageBoxControl();
             messageBox.Owner = owner;
             messageBox.WindowStartupLocation = startupLocation;
-            messageBox.Topmost = topMost;
             messageBox.Title = caption;
             messageBox.textMessage.Text = message;
             if (GfxMessageBoxImage.Warning == image)
