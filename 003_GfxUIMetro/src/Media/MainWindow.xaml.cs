@@ -625,6 +625,8 @@ namespace GfxUIMetro.Media
         
         private void CheckboxMediaCEProcAmpChecked(object sender, RoutedEventArgs e)
         {
+            if (IsInternalUpdate == false)
+                AnimateApply();
             CheckboxMediaCEProcAmpChecked();
         }
 

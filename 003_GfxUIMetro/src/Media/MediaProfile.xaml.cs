@@ -390,11 +390,11 @@ namespace GfxUIMetro.Media
             wndParent.sliderMediaColorSaturation.IsSnapToTickEnabled = true;
             if (profilesData.mediaSettings.IsPresetProfile || IsUserProfile(profilesData.profileName))
             {
-                wndParent.cbMediaCEProcAmpOptions.IsChecked = true;
                 wndParent.sliderMediaColorBrightness.Value = mediaData.cColor.sdBrightness.fValue;
                 wndParent.sliderMediaColorContrast.Value = mediaData.cColor.sdContrast.fValue;
                 wndParent.sliderMediaColorHue.Value = mediaData.cColor.sdHue.fValue;
                 wndParent.sliderMediaColorSaturation.Value = mediaData.cColor.sdSaturation.fValue;
+                wndParent.cbMediaCEProcAmpOptions.IsChecked = profilesData.mediaSettings.IsPresetProfile || mediaData.cColor.cbVideoColor.bEnabled;
             }
             UpdateDirtyBitForMediaProfiles(false);
         }

@@ -1,8 +1,7 @@
 /*
  * Fills the profile picker's save button, options menu and the menu's delete and rename items with
  * text from ServiceLibrary.Utils.LoadResource when the control is built. Any item whose loaded
- * text is empty is collapsed, so an action without a label is removed rather than shown blank. The
- * options menu header also gets a white foreground.
+ * text is empty is collapsed, so an action without a label is removed rather than shown blank.
  */
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -29,7 +28,6 @@ namespace GfxUIMetro.Media.Resources.UserControls
             }
 
             menuProfileOptions.Header = ServiceLibrary.Utils.LoadResource("ProfileMenuOptions");
-            menuProfileOptions.Foreground = Brushes.White;
             if (menuProfileOptions.Header.Equals(""))
             {
                 menuProfileOptions.Visibility = System.Windows.Visibility.Collapsed;
