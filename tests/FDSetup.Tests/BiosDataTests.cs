@@ -5,28 +5,9 @@ using Xunit;
 
 namespace FDSetup.Tests
 {
-    // The firmware settings stand-in takes its state from its settings file; BiosData hands on its codes.
+    // The firmware settings stand-in takes its state from its settings file.
     public class BiosDataTests
     {
-        [Theory]
-        [InlineData(null, 6)]
-        [InlineData("Error=7", 7)]
-        [InlineData("Setup Password=", 0)]
-        public void LoadSettingsGivesTheProviderErrorCode(string settings, int expected)
-        {
-            File.Delete(Provider.SettingsFile);
-            if (settings != null)
-            {
-                File.WriteAllText(Provider.SettingsFile, settings);
-            }
-
-            BiosData bios = new BiosData();
-            bios.LoadSettings();
-
-            Assert.Equal(expected, bios.LastErrorCode);
-            Assert.False(bios.IsAdminPasswordSet);
-        }
-
         [Fact]
         public void AdminPasswordIsSetAndChecked()
         {

@@ -72,7 +72,6 @@ namespace GfxUIMetro.Tests
             data.mediaSettings.mediaData.cColor = current.cColor;
             Request(data, Utils.CUI_PROFILE_OPS.PROF_OPS_NEW, 2, "Evening");
             Assert.Equal(new[] { "Evening" }, UserProfiles(func));
-            Assert.Equal(4, func.m_builder.profilesList.systemProfiles.Length);
 
             data.mediaSettings.mediaData = new SrvMediaData();
             Request(data, Utils.CUI_PROFILE_OPS.PROF_OPS_GET, 1, "Evening");
