@@ -203,7 +203,8 @@ namespace BTSTACKSERVERLib
         }
 
         /// <summary>
-        /// Calls Finalize itself, then SuppressFinalize stops the runtime from running it again.
+        /// Calls the ordinary Finalize method of the other part; the class has no destructor, so
+        /// the runtime never runs it and SuppressFinalize has nothing to stop.
         /// </summary>
         public void Dispose()
         {

@@ -129,7 +129,8 @@ namespace BTSTACKSERVERLib
         }
 
         /// <summary>
-        /// Calls Finalize directly, then SuppressFinalize keeps the runtime from calling it again.
+        /// Calls the ordinary Finalize method of the other part; the class has no destructor, so
+        /// the runtime never calls it and SuppressFinalize has nothing to stop.
         /// </summary>
         public void Dispose()
         {

@@ -419,8 +419,8 @@ namespace BTSTACKSERVERLib
         }
 
         /// <summary>
-        /// GC.SuppressFinalize takes the object off the finalization queue so the collector does
-        /// not run its finalizer later.
+        /// Finalize is the ordinary cleanup method of the other part; the class has no destructor,
+        /// so the collector never runs one and GC.SuppressFinalize has nothing to take off.
         /// </summary>
         public void Dispose()
         {

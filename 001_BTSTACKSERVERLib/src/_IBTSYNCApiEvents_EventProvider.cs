@@ -128,8 +128,8 @@ namespace BTSTACKSERVERLib
 
         public void Dispose()
         {
-            // Calls Finalize directly; SuppressFinalize then stops the runtime from running it a
-            // second time.
+            // Calls the ordinary Finalize method of the other part; the class has no destructor, so
+            // the runtime never runs it and SuppressFinalize has nothing to stop.
             Finalize();
             GC.SuppressFinalize(this);
         }

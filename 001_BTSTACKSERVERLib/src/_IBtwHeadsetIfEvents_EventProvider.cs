@@ -1125,8 +1125,8 @@ namespace BTSTACKSERVERLib
         public void Dispose()
         {
             this.Finalize();
-            // Suppressing finalization after the cleanup call above keeps the runtime from running
-            // that step again when the provider is collected.
+            // The cleanup above is the ordinary Finalize method in EventProviders_Finalize.cs; the
+            // class has no destructor, so the runtime never runs it and there is nothing to suppress.
             System.GC.SuppressFinalize(this);
         }
         #endregion

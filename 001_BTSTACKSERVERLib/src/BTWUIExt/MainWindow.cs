@@ -372,13 +372,13 @@ namespace BTWUIExt
             m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  strResourcePath:" + resourcePath + " iconIndex:" + unknownIconIndex );
 
             //
-            //  Create .\Resources if it doesnt exist
+            //  Create Resources beside the application if it doesnt exist
             //
-            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory .\\resources\\");
-            DirectoryInfo resourceDir = new DirectoryInfo(@".\resources\");
+            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory Resources");
+            DirectoryInfo resourceDir = new DirectoryInfo(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Resources\\");
             IntPtr hIcon = IntPtr.Zero;
             resourceDir.Create();     // This will silently not create if directory exists
-            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory .\\resources\\ - created");
+            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory Resources - created");
 
 
             //
@@ -386,7 +386,6 @@ namespace BTWUIExt
             //
             string applicationAssemblyDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
             string appPath = Path.GetDirectoryName(applicationAssemblyDir);
-            Directory.CreateDirectory(appPath + "\\Resources\\");     // the bitmaps below are written here
             bool bRetVal = false;
 
             //
@@ -546,6 +545,7 @@ namespace BTWUIExt
                 if (m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_HIFI_AUDIO ||
                      m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_MONOHEADSET ||
                      m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_STEREOHEADSET ||
+                     m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_UNIVERSAL ||
                      m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_UNKNOWN ||
                      m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_IMAGING ||
                      m_devType == BTW_DEVICE_TYPE.BTW_DEVICE_TYPE_PDA)
@@ -588,8 +588,8 @@ namespace BTWUIExt
                         }
                         else
                         {
-                            hIcon = m_wbtosUtils.LoadIconFromDDORes((uint) unknownIconIndex);
-                            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons. Called LoadIconFromDDORes" + unknownIconIndex);
+                            hIcon = m_wbtosUtils.LoadIconFromPath(resourcePath, (uint) unknownIconIndex);
+                            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons. Called LoadIconFromPath " + resourcePath + "," + unknownIconIndex);
                         }
                     }
                 }
@@ -615,7 +615,7 @@ namespace BTWUIExt
             //
             System.Drawing.Icon icon = System.Drawing.Icon.FromHandle(hIcon);
             try { 
-            FileStream fs = new FileStream(@".\resources\" + strIconFilename + ".ico", System.IO.FileMode.Create);
+            FileStream fs = new FileStream(appPath + "\\Resources\\" + strIconFilename + ".ico", System.IO.FileMode.Create);
             icon.Save(fs);
             icon.Dispose();
             fs.Close(); 
