@@ -54,7 +54,13 @@ namespace GfxUIMetro
             // If exception is thrown this is the first instance.
             catch (System.Exception)
             {
-                _mSingleAppInstanceMutex = new Mutex(false, "GfxUIMetro");
+                bool createdNew;
+                _mSingleAppInstanceMutex = new Mutex(false, "GfxUIMetro", out createdNew);
+                // Another instance may have created it since the check above.
+                if (!createdNew)
+                {
+                    Process.GetCurrentProcess().Kill();
+                }
                 homeWindow = new MainWindow();
                 // Show the Wpf form.
                 homeWindow.Show();

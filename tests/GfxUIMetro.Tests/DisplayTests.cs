@@ -119,7 +119,9 @@ namespace GfxUIMetro.Tests
             Assert.False(panel.GetIntersectionWith(new GfxRect(1800, 100, 1280, 720)).IsEmpty);
             // Attached as MonitorPositions.GetAttachments tests it.
             GfxRect attachment = panel.ExpandByOne().GetIntersectionWith(touching);
-            Assert.True(!attachment.IsEmpty && DisplayUtils.IsZero(attachment.Width) && DisplayUtils.IsZero(attachment.Height));
+            Assert.True(!attachment.IsEmpty && !DisplayUtils.IsZero(attachment.Width) && !DisplayUtils.IsZero(attachment.Height));
+            // A snap tolerance of 0 is read as snapping off.
+            Assert.True(DisplayUtils.IsZero(0.005) && !DisplayUtils.IsZero(10));
             Assert.True(panel.ExpandByOne().GetIntersectionWith(apart).IsEmpty);
         }
 

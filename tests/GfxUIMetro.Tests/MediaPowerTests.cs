@@ -84,10 +84,22 @@ namespace GfxUIMetro.Tests
             Assert.Equal(new[] { "Night" }, UserProfiles(func));
             Request(data, Utils.CUI_PROFILE_OPS.PROF_OPS_GET, 1, "Night");
             Assert.Equal(-30, data.mediaSettings.mediaData.cColor.sdHue.fValue);
+            Assert.Equal(-30, ((CProfilesMediaSettings)data.mediaSettings.Clone()).mediaData.cColor.sdHue.fValue);
 
             Request(data, Utils.CUI_PROFILE_OPS.PROF_OPS_DELETE, 2, "Night");
             Assert.Empty(UserProfiles(func));
             Assert.Equal(0u, data.IsServiceReq);
+        }
+
+        [Fact]
+        public void RequestsWithNoHandlerSubscribedDoNothing()
+        {
+            new CPower().PowerInstance = null;
+            new CMediaSettings().MediaInstance = null;
+            new CProfilesData().ProfilesInstance = null;
+            new CProfilesList().ProfilesListInstance = null;
+            new GfxUIMetro.Display.ColorUtils.DisplaySettings().DisplayInstance = null;
+            new GfxUIMetro.Display.GfxICommand().Execute(null);
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace GfxUIMetro.Display
 
         public void Execute(object parameter)
         {
-            ExecuteAction(parameter);
+            ExecuteAction?.Invoke(parameter);
         }
 
     }

@@ -27,6 +27,7 @@ namespace GfxUIMetro.Display
             set
             {
                 imageTexts = value;
+                NotifyPropertyChanged("ImageTexts");
                 NotifyPropertyChanged("EnableImage");
             }
         }
@@ -96,6 +97,7 @@ namespace GfxUIMetro.Display
         public void ClearPanel()
         {
             ImageTexts.Clear();
+            NotifyPropertyChanged("EnableImage");
         }
 
         public ushort CurrentSelection()

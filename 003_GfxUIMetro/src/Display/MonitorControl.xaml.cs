@@ -108,7 +108,7 @@ namespace GfxUIMetro.Display
         /// </summary>
         public bool SnappingEnabled
         {
-            get { return Utils.IsZero(SnapTolerance); }
+            get { return !Utils.IsZero(SnapTolerance); }
             set { SnapTolerance = (!value ? 0 : 10); }
         }
 

@@ -297,7 +297,7 @@ namespace GfxUIMetro.Display
         private void GetAttachments(MonitorControl referenceMonitor)
         {
             // The reference rectangle is grown by ExpandByOne, and an icon counts as attached when
-            // the intersection is non-empty and Utils.IsZero holds for both its width and height.
+            // the intersection is non-empty and neither its width nor its height is zero.
             // The Contains check skips listed icons, the reference included, which ends the
             // depth-first recursion.
             GfxRect expandedReference = referenceMonitor.RealRect.ExpandByOne();
@@ -307,8 +307,8 @@ namespace GfxUIMetro.Display
                 attachment = expandedReference.GetIntersectionWith(activeMonitorModeList.MonitorControl.RealRect);
 
                 if (!attachment.IsEmpty
-                    && Utils.IsZero(attachment.Width)
-                    && Utils.IsZero(attachment.Height)
+                    && !Utils.IsZero(attachment.Width)
+                    && !Utils.IsZero(attachment.Height)
                     && !AttachedMonitorList.Contains(activeMonitorModeList.MonitorControl))
                 {
                     AttachedMonitorList.Add(activeMonitorModeList.MonitorControl);

@@ -72,12 +72,12 @@ namespace GfxUIMetro.Display
         }
 
         /// <summary>
-        /// Returns true when the value is more than 0.01 away from zero, so 0.5 gives true and
-        /// 0.005 gives false.
+        /// Returns true when the value is less than 0.01 away from zero, so 0.005 gives true and
+        /// 0.5 gives false.
         /// </summary>
         public static bool IsZero(double value)
         {
-            return Math.Abs(0.0 - value) > 0.01;
+            return Math.Abs(0.0 - value) < 0.01;
         }
 
         /// <summary>

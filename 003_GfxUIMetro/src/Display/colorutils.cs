@@ -33,7 +33,7 @@ namespace GfxUIMetro.Display
                 set
                 {
                     _displayInstance = value;
-                    StatesChanged(_displayInstance);
+                    StatesChanged?.Invoke(_displayInstance);
                 }
             }
         }

@@ -54,9 +54,10 @@ namespace GfxUIMetro.Media
             wndParent = (MainWindow)App.Current.MainWindow;
             Win32API.DISPLAY_DEVICE ddDevice = new Win32API.DISPLAY_DEVICE();
             // The structure size has to be set before the first EnumDisplayDevices call;
-            // enumeration with a null device walks the adapters until the call returns false.
+            // enumeration with a null device walks the adapters until the call returns false or
+            // the four slots are filled.
             ddDevice.cb = Marshal.SizeOf(ddDevice);
-            for (uint i = 0; Win32API.EnumDisplayDevices(null, i, ref ddDevice, 0); ++i)
+            for (uint i = 0; NumIntelAdapters < strVendorID.Length && Win32API.EnumDisplayDevices(null, i, ref ddDevice, 0); ++i)
             {
                 string DeviceID = ddDevice.DeviceID;
                 string ValueString = null;

@@ -31,7 +31,7 @@ namespace GfxUIMetro.Media
             set
             {
                 _mediaInstance = value;
-                StatesChanged(_mediaInstance);
+                StatesChanged?.Invoke(_mediaInstance);
             }
         }
 

@@ -28,7 +28,7 @@ namespace GfxUIMetro.Media
             set
             {
                 _profilesInstance = value;
-                StatesChanged(_profilesInstance);
+                StatesChanged?.Invoke(_profilesInstance);
             }
         }
 

@@ -24,7 +24,7 @@ namespace GfxUIMetro.Media
             set
             {
                 _profilesListInstance = value;
-                StatesChanged(_profilesListInstance);
+                StatesChanged?.Invoke(_profilesListInstance);
             }
         }
     }

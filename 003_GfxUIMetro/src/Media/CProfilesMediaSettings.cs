@@ -13,7 +13,10 @@ namespace GfxUIMetro.Media
         public bool bIsValueChanged = false;
         public Object Clone()
         {
-            return new CProfilesMediaSettings() { uiProfilePreference = uiProfilePreference, uiVersion = uiVersion };
+            SrvMediaData copy = new SrvMediaData() { cColor = (SrvMediaData.videoColor)mediaData.cColor.Clone(), cQuality = (SrvMediaData.videoQuality)mediaData.cQuality.Clone(),
+                                                     cScaling = (SrvMediaData.videoScaling)mediaData.cScaling.Clone(), cGamut = (SrvMediaData.videoGamut)mediaData.cGamut.Clone() };
+            return new CProfilesMediaSettings() { uiProfilePreference = uiProfilePreference, uiVersion = uiVersion, mediaData = copy,
+                                                  IsPresetProfile = IsPresetProfile, bIsValueChanged = bIsValueChanged };
         }
     }
 }

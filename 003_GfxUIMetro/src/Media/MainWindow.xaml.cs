@@ -763,6 +763,8 @@ namespace GfxUIMetro.Media
         {            
             if (livePreviewResetEvent != null)
             {
+                if (InColorbmp != null)
+                    InColorbmp.Dispose();
                 InColorbmp = GetPreviewBitmapForPage(0);
 
                 bLoad360x360Image = true;
@@ -946,7 +948,7 @@ namespace GfxUIMetro.Media
             {
                 UpdateLivePreviewWindow();
             }
-            cbMediaCEProcAmpOptions.IsChecked = false;
+            cbMediaCEProcAmpOptions.IsChecked = m_MediaData.cColor.cbVideoColor.bDefault;
             UpdateColorDefaultControl();
         }
 

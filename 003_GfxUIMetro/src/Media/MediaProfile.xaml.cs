@@ -44,15 +44,15 @@ namespace GfxUIMetro.Media
 
         private void SelectProfile(string profileName)
         {
-            if (profileName.Equals("Brighten Movie"))
+            if (profileName.Equals("Brighten Movie") || profileName.Equals(ServiceLibrary.Utils.LoadResource("MediaColorProfileBrightenMovie")))
                 wndParent.radioButtonBrightenMovie.IsChecked = true;
-            else if (profileName.Equals("Darken Movie"))
+            else if (profileName.Equals("Darken Movie") || profileName.Equals(ServiceLibrary.Utils.LoadResource("MediaColorProfileDarkenMovie")))
                 wndParent.radioButtonDarkenMovie.IsChecked = true;
-            else if (profileName.Equals("Default Profile"))
+            else if (profileName.Equals("Default Profile") || profileName.Equals(ServiceLibrary.Utils.LoadResource("MediaColorProfileDefault")))
                 wndParent.radioButtonDefaultProfile.IsChecked = true;
-            else if (profileName.Equals("Vivid Colors"))
+            else if (profileName.Equals("Vivid Colors") || profileName.Equals(ServiceLibrary.Utils.LoadResource("MediaColorProfileVividColors")))
                 wndParent.radioButtonVividColors.IsChecked = true;
-            else if (profileName.Equals("Current Settings"))
+            else if (profileName.Equals("Current Settings") || profileName.Equals(ServiceLibrary.Utils.LoadResource("ProfileComboDefault")))
                 wndParent.radioButtonCurrentSettings.IsChecked = true;
             else
                 wndParent.mediaProfilesSelector.comboProfileSelector.SelectedItem = profileName;
@@ -484,6 +484,7 @@ namespace GfxUIMetro.Media
                                 String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
                                 GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                           GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
+                                return;
                             }
 
                             wndParent.m_gfxFunc.m_builder.profilesData.IsServiceReq = 2;
@@ -562,6 +563,7 @@ namespace GfxUIMetro.Media
                     String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
                     GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                               GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
+                    return;
                 }
 
                 wndParent.m_gfxFunc.m_builder.profilesData.IsServiceReq = 2;

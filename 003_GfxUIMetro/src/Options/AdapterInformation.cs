@@ -31,7 +31,7 @@ namespace GfxUIMetro.Options
             Win32API.DISPLAY_DEVICE ddAdapter;
             ddAdapter = new Win32API.DISPLAY_DEVICE();
             ddAdapter.cb = Marshal.SizeOf(ddAdapter);
-            for (uint i = 0; Win32API.EnumDisplayDevices(null, i, ref ddAdapter, 0); i++)
+            for (uint i = 0; NumIntelAdapters < strVendorID.Length && Win32API.EnumDisplayDevices(null, i, ref ddAdapter, 0); i++)
             {
                 // We only count Intel adapters.
                 string szVendor = ddAdapter.DeviceID;

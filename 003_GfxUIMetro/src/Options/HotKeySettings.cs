@@ -523,7 +523,7 @@ namespace GfxUIMetro.Options
             set
             {
                 _hKeyInstance = value;
-                _StatesChanged(_hKeyInstance);
+                _StatesChanged?.Invoke(_hKeyInstance);
             }
         }
         #endregion
@@ -531,7 +531,8 @@ namespace GfxUIMetro.Options
 
         public object Clone()
         {
-            HotKeySettings newHotKeySettings = new HotKeySettings();
+            HotKeySettings newHotKeySettings = new HotKeySettings() { HotkeysEnabledInt = this.HotkeysEnabledInt,
+                BackupHotkeysEnabledInt = this.BackupHotkeysEnabledInt, parentWnd = this.parentWnd };
             for (int i = 0; i < this.HotKeys.Length; i++)
             {
                 newHotKeySettings.HotKeys[i] = (HotKeyCollection)this.HotKeys[i].Clone();

@@ -165,7 +165,7 @@ namespace GfxUIMetro.Options
             set
             {
                 _infoInstance = value;
-                StateChanged( _infoInstance );
+                StateChanged?.Invoke( _infoInstance );
             }
         }
 

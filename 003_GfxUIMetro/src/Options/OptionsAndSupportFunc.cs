@@ -634,8 +634,8 @@ namespace GfxUIMetro.Options
                     // window kept by the constructor.
                     information.AdapterInfo = new AdapterInformation(wndParent);
 
-                    // This default is replaced by tabHeading further down. tabHeading stays null
-                    // when the driver-family query fails.
+                    // This default is replaced by tabHeading further down, unless tabHeading stays
+                    // null because the driver-family query fails.
                     information.strReportTitle = strNotAvailable;
 
                     GRAPHICS_FAMILY_NAME driverFamName = new GRAPHICS_FAMILY_NAME();
@@ -713,7 +713,7 @@ namespace GfxUIMetro.Options
                         }
                     }
 
-                    information.strReportTitle = tabHeading;
+                    information.strReportTitle = tabHeading ?? strNotAvailable;
 
                     information.strOEMDriverVersion = strNotAvailable;
 
@@ -739,14 +739,17 @@ namespace GfxUIMetro.Options
                     // Queries WMI Win32_OperatingSystem and appends "Caption(Version)" for each
                     // returned instance with no separator. If no instance comes back,
                     // strOSInformation stays null and replaces the not-available default.
-                    ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
-
-                    foreach (ManagementObject win32OsInfo in searcher.Get())
+                    using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+                    using (ManagementObjectCollection osInfos = searcher.Get())
                     {
-                        Object dataCaption = win32OsInfo["Caption"];
-                        Object dataVersion = win32OsInfo["Version"];
-                        strOSInformation = strOSInformation + dataCaption.ToString().ToString(CultureInfo.InvariantCulture) + "(" +
-                                                      dataVersion.ToString().ToString(CultureInfo.InvariantCulture) + ")";
+                        foreach (ManagementObject win32OsInfo in osInfos)
+                        {
+                            Object dataCaption = win32OsInfo["Caption"];
+                            Object dataVersion = win32OsInfo["Version"];
+                            strOSInformation = strOSInformation + dataCaption.ToString().ToString(CultureInfo.InvariantCulture) + "(" +
+                                                          dataVersion.ToString().ToString(CultureInfo.InvariantCulture) + ")";
+                            win32OsInfo.Dispose();
+                        }
                     }
 
                     information.strOSVersion = strOSInformation;
@@ -909,11 +912,11 @@ namespace GfxUIMetro.Options
                 // when no such window exists.
                 IntPtr hotkeyHandle = Win32API.NativeMethods.FindWindowW("HkClass", "HkWndName");
 
-                // A message is sent when the builder's enabled state differs from the user
-                // object's backup, or when keyboard-event bits were present. Which message is sent
-                // depends on the user object's current enabled value: 1 posts WM_USER + 14,
-                // anything else posts WM_USER + 15.
-                if (m_builder.hkeySettings.HotkeysEnabledInt != userSettings.BackupHotkeysEnabledInt || isHotKeysChanged)
+                // When the helper window exists, a message is sent when the builder's enabled state
+                // differs from the user object's backup, or when keyboard-event bits were present.
+                // Which message is sent depends on the user object's current enabled value: 1
+                // posts WM_USER + 14, anything else posts WM_USER + 15.
+                if (IntPtr.Zero != hotkeyHandle && (m_builder.hkeySettings.HotkeysEnabledInt != userSettings.BackupHotkeysEnabledInt || isHotKeysChanged))
                 {
                     if (1 == userSettings.HotkeysEnabledInt)
                     {
@@ -948,6 +951,10 @@ namespace GfxUIMetro.Options
                                 if (null != subkey && null != strValueName)
                                 {
                                     subkey.DeleteValue(strValueName, false);
+                                }
+                                if (null != subkey)
+                                {
+                                    subkey.Close();
                                 }
                             }
                             catch (Exception ex)
@@ -1058,6 +1065,14 @@ namespace GfxUIMetro.Options
                     {
                         m_builder.hkeySettings.HotKeys[i].CurrentActionID = m_builder.hkeySettings.HotKeys[i].DefaultActionID;
                     }
+                }
+                if (null != userReadSubkey)
+                {
+                    userReadSubkey.Close();
+                }
+                if (null != systemReadSubkey)
+                {
+                    systemReadSubkey.Close();
                 }
 
                 // The enabled state read from the registry becomes the backup that the save path

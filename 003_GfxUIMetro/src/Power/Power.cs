@@ -109,7 +109,7 @@ namespace GfxUIMetro.Power
             set
             {
                 _powerInstance = value;
-                StateChanged(_powerInstance);
+                StateChanged?.Invoke(_powerInstance);
             }
         }
         public bool bIsChipsetMobile;

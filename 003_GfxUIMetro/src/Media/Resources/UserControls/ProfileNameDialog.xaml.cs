@@ -70,6 +70,8 @@ namespace GfxUIMetro.Media.Resources.UserControls
                 if (szProfileName.Contains('\\'))
                 {
                     string message = Utils.LoadResource("ProfilesErrorInvalidData");
+                    GfxMessageBoxControl.ShowDialogMe(this, WindowStartupLocation.CenterOwner, message, Utils.LoadResource("ApplicationName"),
+                                                      GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                     this.textBoxProfileName.Text = "";
                     bOldRet = false;
                 }
@@ -85,6 +87,8 @@ namespace GfxUIMetro.Media.Resources.UserControls
                 if (szNewProfileName.Contains('\\'))
                 {
                     string message = Utils.LoadResource("ProfilesErrorInvalidData");
+                    GfxMessageBoxControl.ShowDialogMe(this, WindowStartupLocation.CenterOwner, message, Utils.LoadResource("ApplicationName"),
+                                                      GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                     this.textBoxNewProfileName.Text = "";
                     bNewRet = false;
                 }
@@ -114,6 +118,8 @@ namespace GfxUIMetro.Media.Resources.UserControls
             if (32 < tb.Text.Length)
             {
                 string message = Utils.LoadResource("ProfilesErrorNameLengthExceeded");
+                GfxMessageBoxControl.ShowDialogMe(this, WindowStartupLocation.CenterOwner, message, Utils.LoadResource("ApplicationName"),
+                                                  GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                 tb.Text = "";
             }
 
@@ -136,6 +142,8 @@ namespace GfxUIMetro.Media.Resources.UserControls
             if (32 < tb.Text.Length)
             {
                 string message = Utils.LoadResource("ProfilesErrorNameLengthExceeded");
+                GfxMessageBoxControl.ShowDialogMe(this, WindowStartupLocation.CenterOwner, message, Utils.LoadResource("ApplicationName"),
+                                                  GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                 tb.Text = "";
             }
 
