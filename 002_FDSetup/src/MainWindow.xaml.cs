@@ -493,31 +493,32 @@ namespace FDSetup
 
             try
             {
-                Process process = Process.Start(startInfo);
-
-                bool hasExited = process.WaitForExit(waitDelayMills);
-
-                if (hasExited)
+                using (Process process = Process.Start(startInfo))
                 {
-                    Global.log.Information("Process has exited with code {0}", process.ExitCode);
+                    bool hasExited = process.WaitForExit(waitDelayMills);
 
-                    int   exitCode = process.ExitCode;
-
-                    if (exitCode != (int)ReturnCode.Flash_SuccessRollback)
+                    if (hasExited)
                     {
+                        Global.log.Information("Process has exited with code {0}", process.ExitCode);
+
+                        int   exitCode = process.ExitCode;
+
+                        if (exitCode != (int)ReturnCode.Flash_SuccessRollback)
+                        {
+                            isSucceeded = false;
+                        }
+                    }
+                    else
+                    {
+                        Global.log.Information("Process has not exited after {0} ms", waitDelayMills.ToString());
+
+                        if (ignoreError)
+                        {
+                            Global.log.Verbose("Killing rogue process");
+                            process.Kill();
+                        }
                         isSucceeded = false;
                     }
-                }
-                else
-                {
-                    Global.log.Information("Process has not exited after {0} ms", waitDelayMills.ToString());
-
-                    if (ignoreError)
-                    {
-                        Global.log.Verbose("Killing rogue process");
-                        process.Kill();
-                    }
-                    isSucceeded = false;
                 }
             }
             // Catch all errno
@@ -572,38 +573,39 @@ namespace FDSetup
                 //  Fix HpqFlash.exe hung issue.  It requied to create directory here though it's only for temporary
                 startInfo.EnvironmentVariables.Add("TempPath", @"C:\Temp");
 
-                Process process = Process.Start(startInfo);
-
-                bool hasExited = process.WaitForExit(waitDelayMills);
-
-                if (hasExited)
+                using (Process process = Process.Start(startInfo))
                 {
-                    Global.log.Information("BIOS update process has exited with code {0}", process.ExitCode);
-                    int exitCode = process.ExitCode;
-                    _exitCode = exitCode;
+                    bool hasExited = process.WaitForExit(waitDelayMills);
 
-                    if (exitCode != 3010 && exitCode != 0)
+                    if (hasExited)
                     {
-                        if (exitCode == (int)ReturnCode.Flash_SameAsCurrent)          //  282
-                        _sameBiosVersion = true;
-                        else
+                        Global.log.Information("BIOS update process has exited with code {0}", process.ExitCode);
+                        int exitCode = process.ExitCode;
+                        _exitCode = exitCode;
+
+                        if (exitCode != 3010 && exitCode != 0)
                         {
-                            isSucceeded = false;
+                            if (exitCode == (int)ReturnCode.Flash_SameAsCurrent)          //  282
+                            _sameBiosVersion = true;
+                            else
+                            {
+                                isSucceeded = false;
+                            }
                         }
                     }
-                }
-                else
-                {
-                    Global.log.Information("BIOS update process has not exited after {0} ms", waitDelayMills.ToString());
-
-                    if (ignoreError)
+                    else
                     {
-                        Global.log.Verbose("Killing rogue BIOS update process");
-                        process.Kill();
-                    }
+                        Global.log.Information("BIOS update process has not exited after {0} ms", waitDelayMills.ToString());
 
-                    isSucceeded = false;
-                    _exitCode = (int)ReturnCode.TimeOut;
+                        if (ignoreError)
+                        {
+                            Global.log.Verbose("Killing rogue BIOS update process");
+                            process.Kill();
+                        }
+
+                        isSucceeded = false;
+                        _exitCode = (int)ReturnCode.TimeOut;
+                    }
                 }
             }
             // Catch all errno
@@ -657,35 +659,36 @@ namespace FDSetup
 
             try
             {
-                Process process = Process.Start(startInfo);
-
-                bool hasExited = process.WaitForExit(waitDelayMills);
-
-                if (hasExited)
+                using (Process process = Process.Start(startInfo))
                 {
-                    Global.log.Information("Intel Setup process has exited with code {0}", process.ExitCode);
-                    int exitCode = process.ExitCode;
-                    _exitCode = exitCode;
-                    if (exitCode != 3010 && exitCode != 350 && exitCode != 1602)
+                    bool hasExited = process.WaitForExit(waitDelayMills);
+
+                    if (hasExited)
                     {
+                        Global.log.Information("Intel Setup process has exited with code {0}", process.ExitCode);
+                        int exitCode = process.ExitCode;
+                        _exitCode = exitCode;
+                        if (exitCode != 3010 && exitCode != 350 && exitCode != 1602)
+                        {
+                            isSucceeded = false;
+                        }
+                        else if (exitCode == 1602)
+                        {
+                            _sameDriversVersion = true;
+                        }
+                    }
+                    else
+                    {
+                        Global.log.Information("Intel Setup process has not exited after {0} ms", waitDelayMills.ToString());
+
+                        if (ignoreError)
+                        {
+                            Global.log.Verbose("Killing Intel Setup process");
+                            process.Kill();
+                        }
                         isSucceeded = false;
+                        _exitCode = (int)ReturnCode.TimeOut;
                     }
-                    else if (exitCode == 1602)
-                    {
-                        _sameDriversVersion = true;
-                    }
-                }
-                else
-                {
-                    Global.log.Information("Intel Setup process has not exited after {0} ms", waitDelayMills.ToString());
-
-                    if (ignoreError)
-                    {
-                        Global.log.Verbose("Killing Intel Setup process");
-                        process.Kill();
-                    }
-                    isSucceeded = false;
-                    _exitCode = (int)ReturnCode.TimeOut;
                 }
             }
             catch (FileNotFoundException ex)
@@ -1184,20 +1187,24 @@ namespace FDSetup
         //  Will be used by SCCM installer
         private static void CreatePendingRestartKey()
         {
-            RegistryKey key = Registry.LocalMachine.CreateSubKey("Software\\MellaDor\\FDSetupPending", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.Volatile);
-            if (key != null)
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("Software\\MellaDor\\FDSetupPending", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryOptions.Volatile))
             {
-                key.SetValue("PendingRestart", "true");
+                if (key != null)
+                {
+                    key.SetValue("PendingRestart", "true");
+                }
             }
         }
 
         //  Will be used by SCCM installer
         private static bool PendingRestartKeyExists()
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\MellaDor\\FDSetupPending");
-            if (key != null)
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\MellaDor\\FDSetupPending"))
             {
-                return true;
+                if (key != null)
+                {
+                    return true;
+                }
             }
 
             return false;
@@ -1208,15 +1215,16 @@ namespace FDSetup
         {
             bool  isVerifyInProgress = false;
 
-            RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\MellaDor\\FDSetup");
-
-            if (key != null)
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey("Software\\MellaDor\\FDSetup"))
             {
-                string strval = key.GetValue("VerifyInProgress", "false") as string;
-
-                if (strval != null)
+                if (key != null)
                 {
-                    isVerifyInProgress = Boolean.TrueString.Equals(strval, StringComparison.InvariantCultureIgnoreCase);
+                    string strval = key.GetValue("VerifyInProgress", "false") as string;
+
+                    if (strval != null)
+                    {
+                        isVerifyInProgress = Boolean.TrueString.Equals(strval, StringComparison.InvariantCultureIgnoreCase);
+                    }
                 }
             }
 
@@ -1259,7 +1267,7 @@ namespace FDSetup
                 if (bSuccess)
                 {
                     bSuccess = verify.ConfigureRegistrySecurity("");
-                    bSuccess = verify.ConfigureVerifyToolsFolderSecurity("");
+                    bSuccess &= verify.ConfigureVerifyToolsFolderSecurity("");
                     verify.ConfigureHpProgramFilesFolderSecurity("");
                     verify.ConfigureHpFdiFolderSecurity("", null);
                 }
@@ -1473,32 +1481,33 @@ namespace FDSetup
 
             try
             {
-                Process process = Process.Start(startInfo);
-
-                bool hasExited = process.WaitForExit(waitDelayMills);
-
-                if (hasExited)
+                using (Process process = Process.Start(startInfo))
                 {
-                    Global.log.Information("FDManifest Process has exited with code {0}", process.ExitCode);
+                    bool hasExited = process.WaitForExit(waitDelayMills);
 
-                    int exitCode = process.ExitCode;
- 
-                    if (exitCode != 0)
+                    if (hasExited)
                     {
+                        Global.log.Information("FDManifest Process has exited with code {0}", process.ExitCode);
+
+                        int exitCode = process.ExitCode;
+ 
+                        if (exitCode != 0)
+                        {
+                            isSucceeded = false;
+                        }
+                    }
+                    else
+                    {
+                        Global.log.Information("FDManifest Process has not exited after {0} ms", waitDelayMills.ToString());
+
+                        if (ignoreError)
+                        {
+                            Global.log.Verbose("Killing FDManifest process");
+                            process.Kill();
+                        }
+
                         isSucceeded = false;
                     }
-                }
-                else
-                {
-                    Global.log.Information("FDManifest Process has not exited after {0} ms", waitDelayMills.ToString());
-
-                    if (ignoreError)
-                    {
-                        Global.log.Verbose("Killing FDManifest process");
-                        process.Kill();
-                    }
-
-                    isSucceeded = false;
                 }
 
             }
