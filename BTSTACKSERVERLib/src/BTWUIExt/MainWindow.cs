@@ -22,27 +22,27 @@ namespace BTWUIExt
             m_btwConfig.ODS(false, "+MainWindow.ShowServiceIconsonUI");
 
             // Set PIM
-            BitmapImage bmpPIM = GetServiceBitmap((BTW_SRVICE_UUID) BTW_SRVICE_UUID.BTW_SRVC_PBAP, "sync");
+            BitmapImage bmpPIM = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_PBAP, "sync");
             iconBackupAddressBook.Source = bmpPIM;
 
             // Set OPP
-            BitmapImage bmpOPP = GetServiceBitmap((BTW_SRVICE_UUID) BTW_SRVICE_UUID.BTW_SRVC_OPP, "FTP");
+            BitmapImage bmpOPP = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_OPP, "FTP");
             iconBrowseFiles.Source = bmpOPP;
 
             // Set Audio Sink / Audio
-            BitmapImage bmpAudSink = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_AUDIO_SINK_SERVICE_UUID, "AudioSource");
+            BitmapImage bmpAudSink = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_AUDIO_SINK_SERVICE_UUID, "AudioSource");
             iconConnectDisconnectAudioSource.Source = bmpAudSink;
 
             // Set Audio Sink / Audio
-            BitmapImage bmpAudSinkState = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_AUDIO_SINK_SERVICE_UUID, "Audio");
+            BitmapImage bmpAudSinkState = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_AUDIO_SINK_SERVICE_UUID, "Audio");
             iconConnectDisconnectBTDevice.Source = bmpAudSinkState;
 
             // Set DUN
-            BitmapImage bmpDUN = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_DUN, "dialup");
+            BitmapImage bmpDUN = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_DUN, "dialup");
             iconConnectDisconnectDialup.Source = bmpDUN;
 
             // Set SPEKAER / HFP
-            BitmapImage bmpSPEAKER = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_HFP, "btdevice");
+            BitmapImage bmpSPEAKER = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_HFP, "btdevice");
             iconConnectDisconnectHeadset.Source = bmpSPEAKER;
 
             // Set PIM
@@ -52,7 +52,7 @@ namespace BTWUIExt
             iconSendFiles.Source = bmpOPP;
 
             // Set COM PORTS / SPP
-            BitmapImage bmpSPP = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_SPP, "SPP");
+            BitmapImage bmpSPP = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_SPP, "SPP");
             iconSPP.Source = bmpSPP;
 
             // Set PIM
@@ -61,18 +61,18 @@ namespace BTWUIExt
             m_btwConfig.ODS(false, "MainWindow.ShowServiceIconsonUI t");
 
              // Set DIALUP
-            BitmapImage dialUp = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_DIAL_MODEM, "DialModem");
+            BitmapImage dialUp = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_DIAL_MODEM, "DialModem");
 
             // Set PAN
-            BitmapImage pan = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_PAN, "PAN");
+            BitmapImage pan = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_PAN, "PAN");
             icontxtLAP.Source = pan;
 
             // Set HFP
-            BitmapImage hfp = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_HFP, "speakerphone");
+            BitmapImage hfp = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_HFP, "speakerphone");
             icontxtspeakerPhone.Source = hfp;
 
             // Set VDP Source
-            BitmapImage bmpVDPSource = GetServiceBitmap((BTW_SRVICE_UUID)BTW_SRVICE_UUID.BTW_SRVC_VDP, "videosource");
+            BitmapImage bmpVDPSource = GetServiceBitmap(BTW_SRVICE_UUID.BTW_SRVC_VDP, "videosource");
             icontxtVDPSource.Source = bmpVDPSource;
 
             // Set Proximity
