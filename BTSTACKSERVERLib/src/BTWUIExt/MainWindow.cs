@@ -652,15 +652,15 @@ namespace BTWUIExt
             m_btwConfig.ODS(false, "+MainWindow.SetHyperLinkText");
 
             t.Text = sText;
-            Hyperlink bumbleHyperLink = new Hyperlink(t.ContentStart, t.ContentEnd);                        
-            bumbleHyperLink.TextDecorations = null;                                                         
-            bumbleHyperLink.MouseEnter += new System.Windows.Input.MouseEventHandler(this.onMouseEnter_Hyperlink);
-            bumbleHyperLink.MouseLeave += new System.Windows.Input.MouseEventHandler(this.onMouseLeave_Hyperlink);
-            bumbleHyperLink.Foreground = b;                                                                 
+            Hyperlink hyperLink = new Hyperlink(t.ContentStart, t.ContentEnd);                        
+            hyperLink.TextDecorations = null;                                                         
+            hyperLink.MouseEnter += new System.Windows.Input.MouseEventHandler(this.onMouseEnter_Hyperlink);
+            hyperLink.MouseLeave += new System.Windows.Input.MouseEventHandler(this.onMouseLeave_Hyperlink);
+            hyperLink.Foreground = b;                                                                 
                                                                                                             
             m_btwConfig.ODS(false, "-MainWindow.SetHyperLinkText");
 
-            return bumbleHyperLink;
+            return hyperLink;
         }
 
         private void UICustomizeforComputer()
