@@ -384,8 +384,8 @@ namespace BTWUIExt
             //
             //  Get application assembly path
             //
-            string applicationAssemblyDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            string appPath = Path.GetDirectoryName(applicationAssemblyDir);
+            string applicationAssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            string appPath = Path.GetDirectoryName(applicationAssemblyPath);
             bool bRetVal = false;
 
             //
