@@ -61,7 +61,7 @@ namespace BTSTACKSERVERLib
             ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target)).FindConnectionPoint(ref g, out icp);
             // Assigned only after the lookup returns, so if anything above throws,
             // m_ConnectionPoint stays null and the next add tries Init again.
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(icp));
+            this.m_ConnectionPoint = icp;
             // Starting a new list here means that after the last remove nulls both fields, the
             // next add begins again from zero helpers.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
