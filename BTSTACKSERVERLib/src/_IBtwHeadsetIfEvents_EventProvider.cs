@@ -36,13 +36,13 @@ namespace BTSTACKSERVERLib
         /// </summary>
         private void Init()
         {
-            System.Runtime.InteropServices.ComTypes.IConnectionPoint icp = null;
+            System.Runtime.InteropServices.ComTypes.IConnectionPoint connectionPoint = null;
 
             // These sixteen bytes form the interface identifier that FindConnectionPoint is given
             // by ref; the Guid byte-array constructor accepts exactly sixteen bytes. The weak
             // reference's Target is null once the container has been collected, so the container
             // must still be alive whenever Init runs.
-            System.Guid g = new System.Guid(new byte[] { 72,
+            System.Guid eventsGuid = new System.Guid(new byte[] { 72,
                   179,
                   89,
                   184,
@@ -58,10 +58,10 @@ namespace BTSTACKSERVERLib
                   169,
                   170,
                   63 });
-            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target)).FindConnectionPoint(ref g, out icp);
+            ((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(this.m_wkConnectionPointContainer.Target)).FindConnectionPoint(ref eventsGuid, out connectionPoint);
             // Assigned only after the lookup returns, so if anything above throws,
             // m_ConnectionPoint stays null and the next add tries Init again.
-            this.m_ConnectionPoint = icp;
+            this.m_ConnectionPoint = connectionPoint;
             // Starting a new list here means that after the last remove nulls both fields, the
             // next add begins again from zero helpers.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
@@ -1118,9 +1118,9 @@ namespace BTSTACKSERVERLib
         /// the first add. Passing false makes this a short weak reference, whose Target becomes
         /// null once the container is collected.
         /// </summary>
-        public _IBtwHeadsetIfEvents_EventProvider(object aContainer)
+        public _IBtwHeadsetIfEvents_EventProvider(object connectionPointContainer)
         {
-            this.m_wkConnectionPointContainer = new System.WeakReference(((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(aContainer)), false);
+            this.m_wkConnectionPointContainer = new System.WeakReference(((System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)(connectionPointContainer)), false);
         }
         public void Dispose()
         {
