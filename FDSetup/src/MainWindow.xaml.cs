@@ -583,7 +583,7 @@ namespace FDSetup
                         int exitCode = process.ExitCode;
                         _exitCode = exitCode;
 
-                        if (exitCode != 3010 && exitCode != 0)
+                        if (exitCode != (int)ReturnCode.SuccessRebootRequired && exitCode != (int)ReturnCode.Success)
                         {
                             if (exitCode == (int)ReturnCode.Flash_SameAsCurrent)          //  282
                             _sameBiosVersion = true;
@@ -668,11 +668,11 @@ namespace FDSetup
                         Global.log.Information("Intel Setup process has exited with code {0}", process.ExitCode);
                         int exitCode = process.ExitCode;
                         _exitCode = exitCode;
-                        if (exitCode != 3010 && exitCode != 350 && exitCode != 1602)
+                        if (exitCode != (int)ReturnCode.SuccessRebootRequired && exitCode != (int)ReturnCode.Driver_Reboot_Pending && exitCode != (int)ReturnCode.UserCancelled)
                         {
                             isSucceeded = false;
                         }
-                        else if (exitCode == 1602)
+                        else if (exitCode == (int)ReturnCode.UserCancelled)
                         {
                             _sameDriversVersion = true;
                         }
