@@ -355,30 +355,30 @@ namespace FDSetup
 
             ReturnCode rc = ReturnCode.Success;
 
-            rc = components.IntelSetupExeExists ? rc = ReturnCode.Success : ReturnCode.MissingComponentSetup;
+            rc = components.IntelSetupExeExists ? ReturnCode.Success : ReturnCode.MissingComponentSetup;
             if (rc == ReturnCode.Success)
             {
-                rc = components.IntelConfigXMLExists ? rc = ReturnCode.Success : ReturnCode.MissingComponentConfigXml;
+                rc = components.IntelConfigXMLExists ? ReturnCode.Success : ReturnCode.MissingComponentConfigXml;
             }
             if (rc == ReturnCode.Success)
             {
-                rc = components.HpqFlashExeExists ? rc = ReturnCode.Success : ReturnCode.MissingComponentHpqFlash;
+                rc = components.HpqFlashExeExists ? ReturnCode.Success : ReturnCode.MissingComponentHpqFlash;
             }
             if (rc == ReturnCode.Success)
             {
-                rc = components.FDIVersionFileExists ? rc = ReturnCode.Success : ReturnCode.MissingPackageVersion;
+                rc = components.FDIVersionFileExists ? ReturnCode.Success : ReturnCode.MissingPackageVersion;
             }
             if (rc == ReturnCode.Success)
             {
-                rc = components.FDVerifySvcFileExists ? rc = ReturnCode.Success : ReturnCode.MissingVerifyTool;
+                rc = components.FDVerifySvcFileExists ? ReturnCode.Success : ReturnCode.MissingVerifyTool;
             }
             if (rc == ReturnCode.Success)
             {
-                rc = components.FDManifestFileExists ? rc = ReturnCode.Success : ReturnCode.MissingUpdateManifestTool;
+                rc = components.FDManifestFileExists ? ReturnCode.Success : ReturnCode.MissingUpdateManifestTool;
             }
             if (rc == ReturnCode.Success)
             {
-                rc = components.FDNotifierFileExists ? rc = ReturnCode.Success : ReturnCode.MissingNotifierFile;
+                rc = components.FDNotifierFileExists ? ReturnCode.Success : ReturnCode.MissingNotifierFile;
             }
 
             // If System is Password protected, check provided credentials
@@ -1134,10 +1134,8 @@ namespace FDSetup
         {
             _numRetries++;
 
-            bool result = _biosData.ValidateAdminPassword(pwPassword.Password);
-
-            return result;
-           }
+            return _biosData.ValidateAdminPassword(pwPassword.Password);
+        }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs e)
         {
