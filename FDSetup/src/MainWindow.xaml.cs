@@ -1524,8 +1524,8 @@ namespace FDSetup
             Global.log.TraceOut("isSucceeded = " + isSucceeded.ToString());
 
             return isSucceeded;
-            #endregion
         }
+        #endregion
     }                   // end of class MainWindow
 
 }                       // end of namespace FDSetup
