@@ -426,7 +426,7 @@ namespace GfxUIMetro.Display
 
         private void BtnWhitelick(object sender, RoutedEventArgs e)
         {
-            SelectedIndex = 0;
+            SelectedIndex = (int)EnumUIColorIndex.All;
             this.RGBImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
@@ -469,7 +469,7 @@ namespace GfxUIMetro.Display
 
         private void BtnRedClick(object sender, RoutedEventArgs e)
         {
-            SelectedIndex = 1;
+            SelectedIndex = (int)EnumUIColorIndex.Red;
             this.redImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
@@ -483,7 +483,7 @@ namespace GfxUIMetro.Display
 
         private void BtnGreenClick(object sender, RoutedEventArgs e)
         {
-            SelectedIndex = 2;
+            SelectedIndex = (int)EnumUIColorIndex.Green;
             this.greenImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
@@ -497,7 +497,7 @@ namespace GfxUIMetro.Display
 
         private void BtnBlueClick(object sender, RoutedEventArgs e)
         {
-            SelectedIndex = 3;
+            SelectedIndex = (int)EnumUIColorIndex.Blue;
             this.blueImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {

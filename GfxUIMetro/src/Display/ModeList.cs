@@ -111,7 +111,7 @@ namespace GfxUIMetro.Display
                 // Fall back to a default scaling when none is set
                 if (this.pathInfo.CurrentCompensation == 0)
                 {
-                    pathInfo.CurrentCompensation = 64;
+                    pathInfo.CurrentCompensation = Utils.AS_MDS;
                 }
 
                 scalingControlModel.SelectedValue = pathInfo.CurrentCompensation;
@@ -283,8 +283,8 @@ namespace GfxUIMetro.Display
                     pathInfo.EImpOrdinal != ServiceLibrary.Imp_Ordinal.Imp_1 &&
                     SelectedTopology.bIsIDDCRotSupported &&
                     supportedRotations != 0 &&
-                    supportedRotations == ((Utils.RotationStrings[1].IsSupported(supportedRotations) ? 1 : 0) |
-                                           (Utils.RotationStrings[3].IsSupported(supportedRotations) ? 4 : 0)));
+                    supportedRotations == ((Utils.RotationStrings[1].IsSupported(supportedRotations) ? Utils.R_PORTRAIT : 0) |
+                                           (Utils.RotationStrings[3].IsSupported(supportedRotations) ? Utils.R_PORTRAIT_FLIPPED : 0)));
         }
 
         private void AddSupportedScalingImagesToPanel(ushort supportedScalings)

@@ -23,7 +23,7 @@ namespace GfxUIMetro.Display
         /// The uint maximum, used as the starting value of the smallest and largest searches below;
         /// a coordinate beyond it would never be picked.
         /// </summary>
-        private const double MaxValue = 4294967295;
+        private const double MaxValue = uint.MaxValue;
 
         private readonly MonitorModeList[] monitorModeListArray;
         private readonly System.Collections.Generic.List<MonitorControl> attachedMonitorList = new System.Collections.Generic.List<MonitorControl>();

@@ -111,7 +111,7 @@ namespace GfxUIMetro.Display
         {
             this.connectedDeviceList.Clear();
 
-            for (int i = 0; i < 16; i++)
+            for (int i = 0; i < MainWindow.MaxDevicesSupported; i++)
             {
                 int closureDeviceId = 1 << i;
                 long result = (DetectedDevices.U32DeviceID) & closureDeviceId;

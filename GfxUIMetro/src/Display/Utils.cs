@@ -262,25 +262,25 @@ namespace GfxUIMetro.Display
             bool IsAvailable=false;
             switch(u16Rotation)
             {
-                case 0:
+                case Utils.R_LANDSCAPE:
                     if (Utils.R_LANDSCAPE_FLIPPED == rotation)
                     {
                         IsAvailable = true;
                     }
                 break ;
-            case 1:
+            case Utils.R_PORTRAIT:
                 if(Utils.R_PORTRAIT_FLIPPED == rotation)
                 {
                     IsAvailable = true;
                 }
                 break;
-            case 2:
+            case Utils.R_LANDSCAPE_FLIPPED:
                 if (rotation == Utils.R_LANDSCAPE)
                 {
                     IsAvailable = true;
                 }
                 break;
-            case 4:
+            case Utils.R_PORTRAIT_FLIPPED:
                 if (Utils.R_PORTRAIT == rotation)
                 {
                     IsAvailable = true;
@@ -569,7 +569,7 @@ namespace GfxUIMetro.Display
         /// non-landscape rotations.
         /// </summary>
         public static CIntStringPair[] RotationStrings = new CIntStringPair[] {
-                new CIntStringPair(0, "Landscape"),new CIntStringPair(1, "Portrait"),new CIntStringPair(2, "Landscape (flipped)"),new CIntStringPair(4, "Portrait (flipped)")
+                new CIntStringPair(R_LANDSCAPE, "Landscape"),new CIntStringPair(R_PORTRAIT, "Portrait"),new CIntStringPair(R_LANDSCAPE_FLIPPED, "Landscape (flipped)"),new CIntStringPair(R_PORTRAIT_FLIPPED, "Portrait (flipped)")
         };
         /// <summary>
         /// Clears and rebuilds the name list, then classifies each set device bit; the masks are
