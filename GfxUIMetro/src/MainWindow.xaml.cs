@@ -28,7 +28,7 @@ namespace GfxUIMetro
             InitializeComponent();
 
             UInt32 RegVal = 0;
-            bool bRtn = ServiceLibrary.Settings.GetDriverRegDWORD("AddPowerPage", ref RegVal, 5);
+            bool bRtn = ServiceLibrary.Settings.GetDriverRegDWORD("AddPowerPage", ref RegVal, (uint)ServiceLibrary.FeatureVal.GfxValMax);
             bAddPowerPage = (bRtn == true && RegVal == 1);
 
             // Get Device name

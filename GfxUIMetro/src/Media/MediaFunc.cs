@@ -29,7 +29,7 @@ namespace GfxUIMetro.Media
             try
             {
                 uint reg = 0;//dummy flag to check reg key exists or not
-                bool getKeyExist = Settings.GetDriverRegDWORD("SGHide3DandMediaTabs", ref reg, 5);
+                bool getKeyExist = Settings.GetDriverRegDWORD("SGHide3DandMediaTabs", ref reg, (uint)FeatureVal.GfxValMax);
                 if (true == getKeyExist && 1 == reg)
                 {
                     bHide = true;

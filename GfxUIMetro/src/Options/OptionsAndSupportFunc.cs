@@ -90,7 +90,7 @@ namespace GfxUIMetro.Options
             try
             {
                 uint reg = 0;//dummy flag to check reg key exists or not
-                bool getKeyExist = Settings.GetDriverRegDWORD("SGHide3DandMediaTabs", ref reg, 5);
+                bool getKeyExist = Settings.GetDriverRegDWORD("SGHide3DandMediaTabs", ref reg, (uint)FeatureVal.GfxValMax);
                 // Both conditions are needed because reg keeps its initial 0 when the key is
                 // absent, and 0 already fails the value test.
                 if (true == getKeyExist && 1 == reg)
