@@ -10,7 +10,7 @@ namespace GfxUIMetro.Display
         public static ICommand GetTheCommandToRun(DependencyObject d) { return (ICommand)d.GetValue(TheCommandToRunProperty); }
         public static void SetTheCommandToRun(DependencyObject d, ICommand value) { d.SetValue(TheCommandToRunProperty, value); }
 
-        public static readonly DependencyProperty RoutedEventNameProperty = DependencyProperty.RegisterAttached("RoutedEventName", typeof(string), typeof(BindCommandToEvent), new FrameworkPropertyMetadata((string)string.Empty, new PropertyChangedCallback(OnRoutedEventNameChanged)));
+        public static readonly DependencyProperty RoutedEventNameProperty = DependencyProperty.RegisterAttached("RoutedEventName", typeof(string), typeof(BindCommandToEvent), new FrameworkPropertyMetadata(string.Empty, new PropertyChangedCallback(OnRoutedEventNameChanged)));
         public static string GetRoutedEventName(DependencyObject d) { return (string)d.GetValue(RoutedEventNameProperty); }
         public static void SetRoutedEventName(DependencyObject d, string value) { d.SetValue(RoutedEventNameProperty, value); }
         private static void OnRoutedEventNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

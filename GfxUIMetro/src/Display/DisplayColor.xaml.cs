@@ -78,10 +78,10 @@ namespace GfxUIMetro.Display
         {
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
-                this.sliderDisplayGamma.Minimum = (double)(this.instanceColor.Gamma.I32MinValue / 100f);
-                this.sliderDisplayGamma.Maximum = (double)(this.instanceColor.Gamma.I32MaxValue / 100f);
+                this.sliderDisplayGamma.Minimum = this.instanceColor.Gamma.I32MinValue / 100f;
+                this.sliderDisplayGamma.Maximum = this.instanceColor.Gamma.I32MaxValue / 100f;
                 this.sliderDisplayBrightness.Minimum = this.instanceColor.Brightness.I32MinValue;
-                this.sliderDisplayBrightness.Maximum = (double)this.instanceColor.Brightness.I32MaxValue;
+                this.sliderDisplayBrightness.Maximum = this.instanceColor.Brightness.I32MaxValue;
                 this.sliderDisplayContrast.Minimum = this.instanceColor.Contrast.I32MinValue;
                 this.sliderDisplayContrast.Maximum = this.instanceColor.Contrast.I32MaxValue;
             }
@@ -413,10 +413,10 @@ namespace GfxUIMetro.Display
                 this.colorData.IsServiceReq = 2;
                 this.dspSettings.DisplayInstance = this.dspSettings;
                 this.mmciParent.parent.parent.bInternalUpdate = true;
-                this.sliderDisplayGamma.Value = (double)(instanceColor.Gamma.I32DefaultValue / 100f);
+                this.sliderDisplayGamma.Value = instanceColor.Gamma.I32DefaultValue / 100f;
                 this.textboxDisplayGammaValue.Content = sliderDisplayGamma.Value.ToString("n2", CultureInfo.CurrentCulture);
-                this.sliderDisplayBrightness.Value = (double)instanceColor.Brightness.I32DefaultValue;
-                this.sliderDisplayContrast.Value = (double)instanceColor.Contrast.I32DefaultValue;
+                this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32DefaultValue;
+                this.sliderDisplayContrast.Value = instanceColor.Contrast.I32DefaultValue;
                 this.btnColorRestoreDefaults.IsEnabled = false;
                 this.RGBImage.IsChecked = true;
             }
@@ -455,9 +455,9 @@ namespace GfxUIMetro.Display
 
         private void UpdateSliderValuesAndDisplayColor(bool flag)
         {
-            this.sliderDisplayBrightness.Value = (double)instanceColor.Brightness.I32CurrentValues[0];
-            this.sliderDisplayContrast.Value = (double)instanceColor.Contrast.I32CurrentValues[0];
-            this.sliderDisplayGamma.Value = (double)(instanceColor.Gamma.I32CurrentValues[0] / 100f);
+            this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[0];
+            this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[0];
+            this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[0] / 100f;
 
             if (flag == true)
             {
@@ -474,9 +474,9 @@ namespace GfxUIMetro.Display
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
                 this.mmciParent.parent.parent.bInternalUpdate = true;
-                this.sliderDisplayGamma.Value = (double)(instanceColor.Gamma.I32CurrentValues[0] / 100f);
-                this.sliderDisplayBrightness.Value = (double)instanceColor.Brightness.I32CurrentValues[0];
-                this.sliderDisplayContrast.Value = (double)instanceColor.Contrast.I32CurrentValues[0];
+                this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[0] / 100f;
+                this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[0];
+                this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[0];
             }
             this.mmciParent.parent.parent.bInternalUpdate = false;
         }
@@ -488,9 +488,9 @@ namespace GfxUIMetro.Display
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
                 this.mmciParent.parent.parent.bInternalUpdate = true;
-                this.sliderDisplayGamma.Value = (double)(instanceColor.Gamma.I32CurrentValues[1] / 100f);
-                this.sliderDisplayBrightness.Value = (double)instanceColor.Brightness.I32CurrentValues[1];
-                this.sliderDisplayContrast.Value = (double)instanceColor.Contrast.I32CurrentValues[1];
+                this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[1] / 100f;
+                this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[1];
+                this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[1];
             }
             this.mmciParent.parent.parent.bInternalUpdate = false;
         }
@@ -502,9 +502,9 @@ namespace GfxUIMetro.Display
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
                 this.mmciParent.parent.parent.bInternalUpdate = true;
-                this.sliderDisplayGamma.Value = (double)(instanceColor.Gamma.I32CurrentValues[2] / 100f);
-                this.sliderDisplayBrightness.Value = (double)instanceColor.Brightness.I32CurrentValues[2];
-                this.sliderDisplayContrast.Value = (double)instanceColor.Contrast.I32CurrentValues[2];
+                this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[2] / 100f;
+                this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[2];
+                this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[2];
             }
             this.mmciParent.parent.parent.bInternalUpdate = false;
         }

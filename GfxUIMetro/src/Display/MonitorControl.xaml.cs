@@ -184,7 +184,7 @@ namespace GfxUIMetro.Display
         /// </summary>
         private void OnMouseDown(object sender, MouseButtonEventArgs e)
         {
-            Point currentPosition = new Point((double)Canvas.GetLeft(this), (double)Canvas.GetTop(this));
+            Point currentPosition = new Point(Canvas.GetLeft(this), Canvas.GetTop(this));
             UpdateMonitorPosition(currentPosition);
         }
 
@@ -209,7 +209,7 @@ namespace GfxUIMetro.Display
         {
             if(draggable)
             {
-                Point currentPosition = new Point((double)Canvas.GetLeft(this), (double)Canvas.GetTop(this));
+                Point currentPosition = new Point(Canvas.GetLeft(this), Canvas.GetTop(this));
                 UpdateMonitorPosition(currentPosition);
                 mcipParent.MonitorPositionsRecalculate(this);
                 mcipParent.parent.parent.AnimateApply();

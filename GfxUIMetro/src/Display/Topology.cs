@@ -61,8 +61,8 @@ namespace GfxUIMetro.Display
                 sysconfig.DispCfg[n].DisplayDev.U32DeviceID = pathInfo.TargetDevice.U32DeviceID;
                 sysconfig.DispCfg[n].DisplayOrientation.Orientation = pathInfo.currentMode.U16Rotation;
 
-                sysconfig.DispCfg[n].Resolution.U16HzRes = (ushort)(pathInfo.currentMode.U16HzRes);
-                sysconfig.DispCfg[n].Resolution.U16VtRes = (ushort)(pathInfo.currentMode.U16VtRes);
+                sysconfig.DispCfg[n].Resolution.U16HzRes = pathInfo.currentMode.U16HzRes;
+                sysconfig.DispCfg[n].Resolution.U16VtRes = pathInfo.currentMode.U16VtRes;
                 sysconfig.DispCfg[n].Resolution.U16RefreshRate = pathInfo.currentMode.U16RefreshRate;
 
                 sysconfig.DispCfg[n].Resolution.BInterlaceFlag = pathInfo.currentMode.BInterlaceFlag;
@@ -333,8 +333,8 @@ namespace GfxUIMetro.Display
                 sysconfig.DispCfg[n].DisplayDev.U32DeviceID = pathInfo.TargetDevice.U32DeviceID;
                 sysconfig.DispCfg[n].DisplayOrientation.Orientation = pathInfo.currentMode.U16Rotation;
 
-                sysconfig.DispCfg[n].Resolution.U16HzRes = (ushort)(pathInfo.currentMode.U16HzRes);
-                sysconfig.DispCfg[n].Resolution.U16VtRes = (ushort)(pathInfo.currentMode.U16VtRes);
+                sysconfig.DispCfg[n].Resolution.U16HzRes = pathInfo.currentMode.U16HzRes;
+                sysconfig.DispCfg[n].Resolution.U16VtRes = pathInfo.currentMode.U16VtRes;
                 sysconfig.DispCfg[n].Resolution.U16RefreshRate = pathInfo.currentMode.U16RefreshRate;
 
                 sysconfig.DispCfg[n].Resolution.BInterlaceFlag = pathInfo.currentMode.BInterlaceFlag;

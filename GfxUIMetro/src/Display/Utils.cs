@@ -402,14 +402,14 @@ namespace GfxUIMetro.Display
             {
                 onlyDevice_Str = ServiceLibrary.Utils.LoadResource("DeviceNameMonitor");
                 // For example device 0x2 gives 2 and device 0x1 gives 1.
-                devNumber = GetBitPosition((UInt32)DeviceID);
+                devNumber = GetBitPosition(DeviceID);
                 if ((0x2u & _ALL_DEV_IDs) != 0x0)
                     bIsMultiple = true;
             }
             if (device.IsTV())
             {
                 onlyDevice_Str = ServiceLibrary.Utils.LoadResource("DeviceNameTV");
-                devNumber = GetBitPosition((UInt32)DeviceID);
+                devNumber = GetBitPosition(DeviceID);
                 if ((0x20u & _ALL_DEV_IDs) != 0x0)
                     bIsMultiple = true;
             }
@@ -423,7 +423,7 @@ namespace GfxUIMetro.Display
                 if ((_HDMIIDs & DeviceID) != 0x0)
                 {
                     onlyDevice_Str = ServiceLibrary.Utils.LoadResource("DeviceNameDigitalTV");
-                    devNumber = GetBitPosition((UInt32)DeviceID, _HDMIIDs);
+                    devNumber = GetBitPosition(DeviceID, _HDMIIDs);
                     if (IsMultiBitSet(_HDMIIDs))
                         bIsMultiple = true;
                 }
@@ -431,7 +431,7 @@ namespace GfxUIMetro.Display
                 if ((_USBIDs & DeviceID) != 0x0)
                 {
                     onlyDevice_Str = ServiceLibrary.Utils.LoadResource("DeviceNameUSBDisplay");
-                    devNumber = GetBitPosition((UInt32)DeviceID, _USBIDs);
+                    devNumber = GetBitPosition(DeviceID, _USBIDs);
                     if (IsMultiBitSet(_USBIDs))
                         bIsMultiple = true;
                 }
@@ -439,7 +439,7 @@ namespace GfxUIMetro.Display
                 if ((_DFPIDs & DeviceID) != 0x0)
                 {
                     onlyDevice_Str = ServiceLibrary.Utils.LoadResource("DeviceNameDigitalDisplay");
-                    devNumber = GetBitPosition((UInt32)DeviceID, _DFPIDs);
+                    devNumber = GetBitPosition(DeviceID, _DFPIDs);
                     if (IsMultiBitSet(_DFPIDs))
                         bIsMultiple = true;
                 }
@@ -447,7 +447,7 @@ namespace GfxUIMetro.Display
             if (device.IsLFP())
             {
                 onlyDevice_Str = ServiceLibrary.Utils.LoadResource("DeviceNameNotebook");
-                devNumber = GetBitPosition((UInt32)DeviceID);
+                devNumber = GetBitPosition(DeviceID);
                 if ((0x2000u & _ALL_DEV_IDs) != 0x0)
                     bIsMultiple = true;
             }
@@ -506,7 +506,7 @@ namespace GfxUIMetro.Display
             dwMask = 0x1111;
             for (i = 0; i < 4; i++, dwMask <<= 1)
             {
-                if (0 != ((UInt32)dwDevice & (UInt32)dwMask))
+                if (0 != (dwDevice & (UInt32)dwMask))
                 {
                     return (i + 1);
                 }
@@ -586,7 +586,7 @@ namespace GfxUIMetro.Display
             Utils.CEdidInfo EdidInfo = new Utils.CEdidInfo();
             for (int i = 0; i < 32; i++)
             {
-                if (0 != ((UInt32)availableDevices & (0x1 << i)))
+                if (0 != (availableDevices & (0x1 << i)))
                 {
                     // One CDeviceInfo is reused for every bit, so its ID is set here and its flags
                     // are cleared after each DFP query.

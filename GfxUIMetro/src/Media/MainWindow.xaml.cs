@@ -119,7 +119,7 @@ namespace GfxUIMetro.Media
 
             sizeChangedEventCount++;
 
-            ratio = (double)actualWidth / actualHeight;
+            ratio = actualWidth / actualHeight;
 
             // Fit the custom messagebox window
             if (metroMsgBox != null)

@@ -91,7 +91,7 @@ namespace GfxUIMetro.Media
             string[] systemProfiles = null;
             string[] mediaProfilesList = null;
 
-            wndParent.m_gfxFunc.m_builder.profilesList.ProfileCategory = (Utils.CUI_PROFILE_CATEGORY)Utils.CUI_PROFILE_CATEGORY.PROF_CATEGORY_MEDIA;
+            wndParent.m_gfxFunc.m_builder.profilesList.ProfileCategory = Utils.CUI_PROFILE_CATEGORY.PROF_CATEGORY_MEDIA;
             wndParent.m_gfxFunc.m_builder.profilesList.IsServiceReq = 1;
             wndParent.m_gfxFunc.m_builder.profilesList.ProfilesListInstance = wndParent.m_gfxFunc.m_builder.profilesList;
 
