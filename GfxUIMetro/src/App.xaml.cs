@@ -26,10 +26,9 @@ namespace GfxUIMetro
 
         public void AppStartup(object sender, StartupEventArgs e)
         {
-            string[] s  = e.Args;
-            if(s.Length > 0)
+            if(e.Args.Length > 0)
             {
-                args = s;
+                args = e.Args;
             }
 
             try

@@ -32,8 +32,7 @@ namespace GfxUIMetro
             bAddPowerPage = (bRtn == true && RegVal == 1);
 
             // Get Device name
-            bool bRet = false;
-            bRet = ServiceLibrary.Utils.DeviceDataFamilyName();
+            bool bRet = ServiceLibrary.Utils.DeviceDataFamilyName();
 
             if (!bRet)
             {
@@ -131,8 +130,7 @@ namespace GfxUIMetro
         public void OnDriverChange()
         {
             // Get Device name
-            bool bRet = false;
-            bRet = ServiceLibrary.Utils.DeviceDataFamilyName();
+            bool bRet = ServiceLibrary.Utils.DeviceDataFamilyName();
 
             if (!bRet)
             {

@@ -53,8 +53,7 @@ namespace GfxUIMetro.Display
             this.mmciParent = monitorControlsInPanel;
             this.dspSettings = new ColorUtils.DisplaySettings();
             this.colorData = this.dspSettings.colorData;
-            ColorUtils.DisplaySettings.StateChangedDelegate StateListener = new ColorUtils.DisplaySettings.StateChangedDelegate(StatesChanged);
-            this.dspSettings.StatesChanged += StateListener;
+            this.dspSettings.StatesChanged += new ColorUtils.DisplaySettings.StateChangedDelegate(StatesChanged);
 
             ColorUserControl = new FeatureUserControl(this, this.mmlParent);
             LoadCurrentStrings();

@@ -52,7 +52,7 @@ namespace GfxUIMetro.Display
         /// </summary>
         internal static CIntStringPair[] GetScalingStrings()
         {
-            CIntStringPair[] mVar = new CIntStringPair[]{
+            return new CIntStringPair[]{
                 //  AvailableScalingMethods
                 new CIntStringPair(Utils.AS_CENTER, ServiceLibrary.Utils.LoadResource("CenterImage")),
                 new CIntStringPair(Utils.AS_FULLSCREEN, ServiceLibrary.Utils.LoadResource("DisplayFullScreen")),
@@ -60,7 +60,6 @@ namespace GfxUIMetro.Display
                 new CIntStringPair(Utils.AS_MDS, ServiceLibrary.Utils.LoadResource("MaintainDisplayScaling")),
                 new CIntStringPair(Utils.AS_CUSTOM, ServiceLibrary.Utils.LoadResource("CustomizeAspectRatio"))
             };
-            return mVar;
         }
 
         /// <summary>

@@ -43,9 +43,7 @@ namespace GfxUIMetro.Media
 
         public object Clone()
         {
-            CProfilesData NewObj = new CProfilesData();
-            
-            return NewObj;
+            return new CProfilesData();
         }
     }       
 }

@@ -641,14 +641,9 @@ namespace GfxUIMetro.Media
 
         private void CreateDelegates()
         {
-            CMediaSettings.StateChangedDelegate MStateChangedDel = new CMediaSettings.StateChangedDelegate(StatesChanged);
-            m_gfxFunc.m_builder.mediaSettingsInstance.StatesChanged += MStateChangedDel;
-
-            CProfilesList.StateChangedDelegate ProfileListStateChangedDel = new CProfilesList.StateChangedDelegate(StatesChanged);
-            m_gfxFunc.m_builder.profilesList.StatesChanged += ProfileListStateChangedDel;
-
-            CProfilesData.StateChangedDelegate ProfileDataStateChangedDel = new CProfilesData.StateChangedDelegate(StatesChanged);
-            m_gfxFunc.m_builder.profilesData.StatesChanged += ProfileDataStateChangedDel;
+            m_gfxFunc.m_builder.mediaSettingsInstance.StatesChanged += new CMediaSettings.StateChangedDelegate(StatesChanged);
+            m_gfxFunc.m_builder.profilesList.StatesChanged += new CProfilesList.StateChangedDelegate(StatesChanged);
+            m_gfxFunc.m_builder.profilesData.StatesChanged += new CProfilesData.StateChangedDelegate(StatesChanged);
         }
 
         public void StatesChanged(object aService)

@@ -140,8 +140,7 @@ namespace GfxUIMetro.Options
                         break;
                 }
 
-               HotKeyCollection tCollection = new HotKeyCollection();
-               HotKeys[i] = tCollection;
+               HotKeys[i] = new HotKeyCollection();
 
            }
         
@@ -473,8 +472,7 @@ namespace GfxUIMetro.Options
 
             public object Clone()
             {
-                HotKeyCollection newHKeyCollection = (HotKeyCollection)this.MemberwiseClone();
-                return newHKeyCollection;
+                return this.MemberwiseClone();
             }
 
         }
