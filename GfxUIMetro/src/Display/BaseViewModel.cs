@@ -16,12 +16,12 @@ namespace GfxUIMetro.Display
         /// <summary>
         /// Raises the proper events signaling changes to properties
         /// </summary>
-        /// <param name="imagesource">Image Source</param>
-        protected virtual void NotifyPropertyChanged(string imagesource)
+        /// <param name="propertyName">Name of the changed property</param>
+        protected virtual void NotifyPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new PropertyChangedEventArgs(imagesource));
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }

@@ -180,7 +180,7 @@ namespace GfxUIMetro.Display
                     this.instanceColor.Brightness.IsAllColorChannelsValueSame() &&
                     this.instanceColor.Contrast.IsAllColorChannelsValueSame())
                 {
-                    BtnWhitelick(sender, e);
+                    BtnWhiteClick(sender, e);
                 }
                 else
                 {
@@ -423,7 +423,7 @@ namespace GfxUIMetro.Display
             this.mmciParent.parent.parent.AnimateApply();
         }
 
-        private void BtnWhitelick(object sender, RoutedEventArgs e)
+        private void BtnWhiteClick(object sender, RoutedEventArgs e)
         {
             SelectedIndex = (int)EnumUIColorIndex.All;
             this.RGBImage.IsChecked = true;
@@ -452,13 +452,13 @@ namespace GfxUIMetro.Display
             this.mmciParent.parent.parent.bInternalUpdate = false;
         }
 
-        private void UpdateSliderValuesAndDisplayColor(bool flag)
+        private void UpdateSliderValuesAndDisplayColor(bool setColor)
         {
             this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[0];
             this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[0];
             this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[0] / 100f;
 
-            if (flag == true)
+            if (setColor == true)
             {
                 this.instanceColor.IsServiceReq = 2;
                 this.colorData.IsServiceReq = 2;

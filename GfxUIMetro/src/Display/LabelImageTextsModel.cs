@@ -36,9 +36,9 @@ namespace GfxUIMetro.Display
             viewModel.ClearPanel();
         }
 
-        public void Add(string imageSource, string scalingText, ushort value, ushort currentValue)
+        public void Add(string imageSource, string text, ushort value, ushort currentValue)
         {
-            viewModel.AddLabelImage(imageSource, scalingText, value, currentValue);
+            viewModel.AddLabelImage(imageSource, text, value, currentValue);
         }
 
         public void IncreaseScalingImagesWidth()

@@ -11,7 +11,7 @@ namespace GfxUIMetro.Display
         private bool isCollapseControl;
         private readonly LabelImageTextsModel labelImageTextsModel;
         
-        public ModeListViewModel.ImageClickedDelegate DelegateMethod;
+        public ModeListViewModel.ImageClickedDelegate ImageClicked;
 
         public LabelImageTextsViewModel()
         {
@@ -71,17 +71,17 @@ namespace GfxUIMetro.Display
 
         private void RemoveAllBorders()
         {
-            foreach (var children in from children in ImageTexts where children != null select children)
+            foreach (var imageText in from imageText in ImageTexts where imageText != null select imageText)
             {
-                ViewModel(children).RemoveBorder();
+                ViewModel(imageText).RemoveBorder();
             }
         }
 
         public void IncreaseImagesWidth()
         {
-            foreach (var children in from children in ImageTexts where children != null select children)
+            foreach (var imageText in from imageText in ImageTexts where imageText != null select imageText)
             {
-                ViewModel(children).IncreaseImageWidth();
+                ViewModel(imageText).IncreaseImageWidth();
             }
         }
 
@@ -103,24 +103,24 @@ namespace GfxUIMetro.Display
         public ushort CurrentSelection()
         {
             ushort selectedValue = 0;
-            foreach (var children in ImageTexts)
+            foreach (var imageText in ImageTexts)
             {
-                if (children != null)
+                if (imageText != null)
                 {
-                    var childrenValue = ViewModel(children).GetValueIfCurrentlySelected();
-                    if (childrenValue != 0)
+                    var imageTextValue = ViewModel(imageText).GetValueIfCurrentlySelected();
+                    if (imageTextValue != 0)
                     {
-                        selectedValue = childrenValue;
+                        selectedValue = imageTextValue;
                     }
                 }
             }
             return selectedValue;
         }
 
-        public void AddLabelImage(string imageSource, string str, ushort value, ushort currentSelectedValue)
+        public void AddLabelImage(string imageSource, string text, ushort value, ushort currentSelectedValue)
         {
             var image = new ImageText();
-            ViewModel(image).Init(imageSource, DelegateMethod, str, value, currentSelectedValue);
+            ViewModel(image).Init(imageSource, ImageClicked, text, value, currentSelectedValue);
             ImageTexts.Add(image);
             NotifyPropertyChanged("EnableImage");
         }
@@ -128,17 +128,17 @@ namespace GfxUIMetro.Display
         public void SelectItem(ushort value)
         {
             RemoveAllBorders();
-            foreach (var children in from children in ImageTexts where children != null select children)
+            foreach (var imageText in from imageText in ImageTexts where imageText != null select imageText)
             {
-                ViewModel(children).SetBorderIfValueEquals(value);
+                ViewModel(imageText).SetBorderIfValueEquals(value);
             }
         }
 
         public void UpdateMaxWidth()
         {
-            foreach (var children in from children in ImageTexts where null != children select children)
+            foreach (var imageText in from imageText in ImageTexts where null != imageText select imageText)
             {
-                ViewModel(children).UpdateMaxWidth();
+                ViewModel(imageText).UpdateMaxWidth();
             }
         }
 
@@ -146,16 +146,16 @@ namespace GfxUIMetro.Display
         {
             if (IsTextNull)
             {
-                foreach (var children in from children in ImageTexts where children != null select children)
+                foreach (var imageText in from imageText in ImageTexts where imageText != null select imageText)
                 {
-                    ViewModel(children).ControlVisibility = Visibility.Collapsed;
+                    ViewModel(imageText).ControlVisibility = Visibility.Collapsed;
                 }
             }
         }
 
-        private ImageTextViewModel ViewModel(ImageText children)
+        private ImageTextViewModel ViewModel(ImageText imageText)
         {
-            return children.DataContext as ImageTextViewModel;
+            return imageText.DataContext as ImageTextViewModel;
         }
         private int ItemsCount
         {

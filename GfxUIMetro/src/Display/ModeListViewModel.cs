@@ -65,8 +65,8 @@ namespace GfxUIMetro.Display
             // receives the same models these handlers listen to.
             ResolutionControlViewModel.SliderSelectionChanged += new SliderSelectionChangedDelegate(ResolutionChanged);
             RefreshRateControlViewModel.SliderSelectionChanged += new SliderSelectionChangedDelegate(RefreshRateChanged);
-            RotationViewModel.DelegateMethod += new ImageClickedDelegate(RotationSelectionChanged);
-            ScalingViewModel.DelegateMethod += new ImageClickedDelegate(ScalingSelectionChanged);
+            RotationViewModel.ImageClicked += new ImageClickedDelegate(RotationSelectionChanged);
+            ScalingViewModel.ImageClicked += new ImageClickedDelegate(ScalingSelectionChanged);
 
             modeList = new ModeList(cPathInfo, monitorControlsInPanel,
                 ResolutionControlViewModel.Model, RefreshRateControlViewModel.Model, RotationViewModel.Model, ScalingViewModel.Model);

@@ -23,7 +23,7 @@ namespace GfxUIMetro.Display
             get { return displayTopology.SelectedTopology; }
         }
         public uint isIntegratedRotationSupported;
-        public bool flag;
+        public bool hasIntegratedRotationSetting;
         public MonitorControlsInPanel(MonitorPanel parentMonitorPanel, Topology topology)
         {
             displayTopology = topology;
@@ -72,7 +72,7 @@ namespace GfxUIMetro.Display
         public void Initialize(bool bIsCreateNewMonitors)
         {
             CTopology cTopology = displayTopology.SelectedTopology;
-            flag = Settings.GetDriverRegDWORD("EnableIntegratedRotationSupport", ref isIntegratedRotationSupported, (uint)FeatureVal.GfxValMax);
+            hasIntegratedRotationSetting = Settings.GetDriverRegDWORD("EnableIntegratedRotationSupport", ref isIntegratedRotationSupported, (uint)FeatureVal.GfxValMax);
             if (displayTopology.NumberOfConnectedDevices > cTopology.PathInfo.Count)
                 AddInactiveDeviceToTopology(cTopology);
 
@@ -100,7 +100,7 @@ namespace GfxUIMetro.Display
         {
             int firstindex = SelectedTopology.GetPathIndexBasedOnOrdinal(Imp_Ordinal.IMP_ORDINAL_PRIM);
             int secondindex = SelectedTopology.GetPathIndexBasedOnOrdinal(Imp_Ordinal.IMP_ORDINAL_SEC);
-            if (isIntegratedRotationSupported == 0 && flag)
+            if (isIntegratedRotationSupported == 0 && hasIntegratedRotationSetting)
             {
                 var primaryDev = SelectedTopology.GetPrimaryDeviceID();
                 if (SelectedTopology.OpMode.IsSPSD)
@@ -176,9 +176,9 @@ namespace GfxUIMetro.Display
             }
 
         }
-        void MoveUpScalingPanel(MonitorModeList monitorModeList, bool flag)
+        void MoveUpScalingPanel(MonitorModeList monitorModeList, bool moveUp)
         {
-            if (flag)
+            if (moveUp)
                 Grid.SetRow(monitorModeList.ModeListControl.ScalingStackPanel, 2);
             else
                 Grid.SetRow(monitorModeList.ModeListControl.ScalingStackPanel, 3);
@@ -509,9 +509,9 @@ namespace GfxUIMetro.Display
 
         public void CancelColorSettings()
         {
-            foreach (MonitorModeList variable in monitorModeListArray)
+            foreach (MonitorModeList monitor in monitorModeListArray)
             {
-                variable.ColorControl.Cancel();
+                monitor.ColorControl.Cancel();
             }
         }
 
@@ -519,9 +519,9 @@ namespace GfxUIMetro.Display
         public void RevertColorSettings(CColor[] monitorcolors)
         {
             int i=0;
-            foreach (MonitorModeList variable in monitorModeListArray)
+            foreach (MonitorModeList monitor in monitorModeListArray)
             {
-                variable.ColorControl.Revert(monitorcolors[i]);
+                monitor.ColorControl.Revert(monitorcolors[i]);
                 i++;
             }
         }
@@ -529,9 +529,9 @@ namespace GfxUIMetro.Display
         public CColor[] GetBackedupColorValue()
         {
             int i = 0;
-            foreach (MonitorModeList variable in monitorModeListArray)
+            foreach (MonitorModeList monitor in monitorModeListArray)
             {
-                monitorcontrolinpanelcolor[i]=variable.GetBackedupColor();
+                monitorcontrolinpanelcolor[i]=monitor.GetBackedupColor();
                 i++;
             }
             return monitorcontrolinpanelcolor;
@@ -544,9 +544,9 @@ namespace GfxUIMetro.Display
 
         public void BackUpColorValues()
         {
-            foreach (MonitorModeList variable in monitorModeListArray)
+            foreach (MonitorModeList monitor in monitorModeListArray)
             {
-                variable.BackUpColorValues();
+                monitor.BackUpColorValues();
             }
         }
 

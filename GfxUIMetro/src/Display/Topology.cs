@@ -113,11 +113,11 @@ namespace GfxUIMetro.Display
 
             for (int i = 0; i < MainWindow.MaxDevicesSupported; i++)
             {
-                int closureDeviceId = 1 << i;
-                long result = (DetectedDevices.U32DeviceID) & closureDeviceId;
+                int deviceId = 1 << i;
+                long result = (DetectedDevices.U32DeviceID) & deviceId;
                 if (0 != result)
                 {
-                    CDevice displaydevice = new CDevice { U32DeviceID = (uint)closureDeviceId };
+                    CDevice displaydevice = new CDevice { U32DeviceID = (uint)deviceId };
                     this.connectedDeviceList.Add(displaydevice);
                 }
             }

@@ -357,13 +357,13 @@ namespace GfxUIMetro.Display
             {
                 numberOfActiveMonitors++;
             }
-            MonitorModeList[] mVar = new MonitorModeList[numberOfActiveMonitors];
+            MonitorModeList[] activeMonitors = new MonitorModeList[numberOfActiveMonitors];
             int ndx = 0;
             foreach (MonitorModeList monitor in monitorArray.Where(t => t.MonitorControl.IsPathValid))
             {
-                mVar[ndx++] = monitor;
+                activeMonitors[ndx++] = monitor;
             }
-            return mVar;
+            return activeMonitors;
         }
 
         /// <summary>
@@ -376,13 +376,13 @@ namespace GfxUIMetro.Display
             {
                 numberOfInactiveMonitors++;
             }
-            MonitorModeList[] mVar = new MonitorModeList[numberOfInactiveMonitors];
+            MonitorModeList[] inactiveMonitors = new MonitorModeList[numberOfInactiveMonitors];
             int ndx = 0;
             foreach (MonitorModeList monitor in monitorArray.Where(t => !t.MonitorControl.IsPathValid ))
             {
-                mVar[ndx++] = monitor;
+                inactiveMonitors[ndx++] = monitor;
             }
-            return mVar;
+            return inactiveMonitors;
         }
         
     
