@@ -96,7 +96,7 @@ namespace GfxUIMetro.Media
                 livePreviewThread = new Thread(UpdateLivePreviewThread);
                 livePreviewThread.Start();
                 dTimer = new DispatcherTimer();
-                dTimer.Tick += new EventHandler(TimerCallBackRoutinue);
+                dTimer.Tick += new EventHandler(TimerCallBackRoutine);
                 dTimer.Interval = TimeSpan.FromMilliseconds(1200);
                 Profile = new MediaProfile();
                 Profile.InitMediaProfiles(this);
@@ -412,7 +412,7 @@ namespace GfxUIMetro.Media
             {
                 lbMediaContrast.Visibility = Visibility.Collapsed;
                 sliderMediaColorContrast.Visibility = Visibility.Collapsed;
-                contrastValueLavel.Visibility = Visibility.Collapsed;
+                contrastValueLabel.Visibility = Visibility.Collapsed;
             }
 
             lbMediaHue.Text = Utils.LoadResource("MediaHue");
@@ -443,7 +443,7 @@ namespace GfxUIMetro.Media
                 lbMediaBrightness.IsEnabled = false;
 
                 sliderMediaColorContrast.IsEnabled = false;
-                contrastValueLavel.IsEnabled = false;
+                contrastValueLabel.IsEnabled = false;
                 lbMediaContrast.IsEnabled = false;
 
                 sliderMediaColorHue.IsEnabled = false;
@@ -462,7 +462,7 @@ namespace GfxUIMetro.Media
                 lbMediaBrightness.IsEnabled = true;
 
                 sliderMediaColorContrast.IsEnabled = true;
-                contrastValueLavel.IsEnabled = true;
+                contrastValueLabel.IsEnabled = true;
                 lbMediaContrast.IsEnabled = true;
 
                 sliderMediaColorHue.IsEnabled = true;
@@ -501,7 +501,7 @@ namespace GfxUIMetro.Media
             sliderMediaColorContrast.IsSnapToTickEnabled = true;
             sliderMediaColorContrast.LargeChange = m_MediaData.cColor.sdContrast.fStep;
             sliderMediaColorContrast.SmallChange = m_MediaData.cColor.sdContrast.fStep;
-            contrastValueLavel.Content = m_MediaData.cColor.sdContrast.fValue.ToString("n2");
+            contrastValueLabel.Content = m_MediaData.cColor.sdContrast.fValue.ToString("n2");
 
             // Hue
             sliderMediaColorHue.Value = m_MediaData.cColor.sdHue.fValue;
@@ -564,7 +564,7 @@ namespace GfxUIMetro.Media
                 {
                     cbMediaCEProcAmpOptions.IsChecked = true;
 
-                    contrastValueLavel.Content = sliderMediaColorContrast.Value.ToString("n2", CurrentCulture);
+                    contrastValueLabel.Content = sliderMediaColorContrast.Value.ToString("n2", CurrentCulture);
                     m_MediaData.cColor.sdContrast.fValue = sliderMediaColorContrast.Value;
                     SetMediaData();
                     Profile.UpdateDirtyBitForMediaProfiles(true);
@@ -716,7 +716,7 @@ namespace GfxUIMetro.Media
 
         #region LivePreview
 
-        private void TimerCallBackRoutinue(object sender, EventArgs e)
+        private void TimerCallBackRoutine(object sender, EventArgs e)
         {
             if (livePreviewResetEvent != null)
             {

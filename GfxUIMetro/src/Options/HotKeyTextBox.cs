@@ -38,7 +38,7 @@ namespace GfxUIMetro.Options
             if (this.Text.CompareTo(ServiceLibrary.Utils.LoadResource("HotkeyEnter")) == 0 || this.Text.Equals(backupText))
             {
                 this.Text = backupText;
-                MainWindow.SetDefaultSytle(e);
+                MainWindow.SetDefaultStyle(e);
             }
 
         }

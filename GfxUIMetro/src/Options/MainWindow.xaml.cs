@@ -67,7 +67,7 @@ namespace GfxUIMetro.Options
         /// <summary>
         /// Hides the invalid hot key message when a hot key box is left unchanged.
         /// </summary>
-        public static void SetDefaultSytle(KeyboardFocusChangedEventArgs e)
+        public static void SetDefaultStyle(KeyboardFocusChangedEventArgs e)
         {
             if (myP != null)
                 myP.tbHotKeyError.Visibility = Visibility.Hidden;
