@@ -54,7 +54,7 @@ namespace GfxUIMetro
 
         public void LoadCurrentStrings()
         {
-            Title = label1.Text = ServiceLibrary.Utils.LoadResource("AppmodeSelectionTitle");
+            Title = titleText.Text = ServiceLibrary.Utils.LoadResource("AppmodeSelectionTitle");
 
             btnDisplay.Content = ServiceLibrary.Utils.LoadResource("MainWindowDisplay");
             if (btnDisplay.Content.Equals(""))

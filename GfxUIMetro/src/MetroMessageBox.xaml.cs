@@ -75,10 +75,10 @@ namespace GfxUIMetro
         private void LoadResourceStrings()
         {
             // The restart choice appears only when Owner is the Power MainWindow with
-            // _IsActualCABCStateChanged set, so Owner must be assigned before ShowDialog. OK then
+            // IsActualCABCStateChanged set, so Owner must be assigned before ShowDialog. OK then
             // takes the RestartLater text, and Restart Now becomes the default button for Enter.
             // Otherwise Restart Now is Hidden, which still reserves its space.
-            if (Owner is GfxUIMetro.Power.MainWindow && (Owner as GfxUIMetro.Power.MainWindow)._IsActualCABCStateChanged)
+            if (Owner is GfxUIMetro.Power.MainWindow && (Owner as GfxUIMetro.Power.MainWindow).IsActualCABCStateChanged)
             {
                 btnRestartNow.Visibility = System.Windows.Visibility.Visible;
                 btnRestartNow.Content = ServiceLibrary.Utils.LoadResource("RestartNow");

@@ -54,7 +54,7 @@ namespace GfxUIMetro.Media
         private short languageid;
         private CultureInfo CurrentCulture;
 
-        public static MainWindow myP;
+        public static MainWindow Current;
 
         public delegate void MediaLivePreviewDelegate();
 
@@ -70,7 +70,7 @@ namespace GfxUIMetro.Media
             {
                 InitializeComponent();
 
-                myP = this;
+                Current = this;
                 m_gfxFunc = new MediaFunc();
                 CreateDelegates();
                 bShowLivePreviewWindow = true;

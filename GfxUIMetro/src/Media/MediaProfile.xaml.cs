@@ -482,7 +482,7 @@ namespace GfxUIMetro.Media
                             else
                             {
                                 String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
-                                GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                                GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                           GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                                 return;
                             }
@@ -498,7 +498,7 @@ namespace GfxUIMetro.Media
                         {
                             Console.WriteLine(ex.Message);
                             String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorAdd");
-                            GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                            GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                       GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                         }
                     }
@@ -561,7 +561,7 @@ namespace GfxUIMetro.Media
                 else
                 {
                     String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
-                    GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                    GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                               GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                     return;
                 }
@@ -575,7 +575,7 @@ namespace GfxUIMetro.Media
             else
             {
                 String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
-                GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                           GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
             }
         }
@@ -615,7 +615,7 @@ namespace GfxUIMetro.Media
                                     String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorAlreadyExists");
                                     if (!(messageText.Equals("")))
                                     {
-                                        GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                                        GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                                   GfxMessageBoxImage.Warning, GfxMessageBoxButton.YesNo, false);
                                         if (GfxMessageBoxResult.Yes == msgResult)
                                         {
@@ -638,7 +638,7 @@ namespace GfxUIMetro.Media
                             else
                             {
                                 string messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
-                                GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                                GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                           GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                                 if (GfxMessageBoxResult.Ok == msgResult)
                                 {
@@ -650,7 +650,7 @@ namespace GfxUIMetro.Media
                         else
                         {
                             String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidOperation");
-                            GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                            GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                       GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                             if (GfxMessageBoxResult.Ok == msgResult)
                             {
@@ -700,7 +700,7 @@ namespace GfxUIMetro.Media
             else
             {
                 String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
-                GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                           GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
             }
         }
@@ -723,7 +723,7 @@ namespace GfxUIMetro.Media
                 if (IsSystemProfile(newProfileName))
                 {
                     String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidOperation");
-                    GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                    GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                               GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                     if (GfxMessageBoxResult.Ok == msgResult)
                     {
@@ -735,7 +735,7 @@ namespace GfxUIMetro.Media
                 )
                 {
                     String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorInvalidData");
-                    GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                    GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                               GfxMessageBoxImage.Warning, GfxMessageBoxButton.Ok, false);
                     if (GfxMessageBoxResult.Ok == msgResult)
                     {
@@ -750,7 +750,7 @@ namespace GfxUIMetro.Media
                     String messageText = ServiceLibrary.Utils.LoadResource("ProfilesErrorAlreadyExists");
                     if (!(messageText.Equals("")))
                     {
-                        GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.myP, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
+                        GfxMessageBoxResult msgResult = GfxMessageBoxControl.ShowDialogMe(MainWindow.Current, WindowStartupLocation.CenterOwner, messageText, ServiceLibrary.Utils.LoadResource("ApplicationName"),
                                                   GfxMessageBoxImage.Warning, GfxMessageBoxButton.YesNo, false);
                         if (GfxMessageBoxResult.Yes == msgResult)
                         {

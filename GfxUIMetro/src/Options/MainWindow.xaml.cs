@@ -16,14 +16,14 @@ namespace GfxUIMetro.Options
         private const int WM_DISPLAYCHANGE = 0x007E;
 
         public OptionsAndSupportFunc m_gfxFunc;
-        private static MainWindow myP;
+        private static MainWindow current;
         private bool isLoading;
 
         public MainWindow()
         {
             InitializeComponent();
 
-            myP = this;
+            current = this;
             if (System.Threading.Thread.CurrentThread.CurrentUICulture.Name == "ar-SA" || System.Threading.Thread.CurrentThread.CurrentUICulture.Name == "he-IL")
             {
                 this.FlowDirection = FlowDirection.RightToLeft;
@@ -60,8 +60,8 @@ namespace GfxUIMetro.Options
         /// </summary>
         public static void SetErrorMessage(KeyEventArgs e)
         {
-            if (myP != null)
-                myP.tbHotKeyError.Visibility = Visibility.Visible;
+            if (current != null)
+                current.tbHotKeyError.Visibility = Visibility.Visible;
         }
 
         /// <summary>
@@ -69,8 +69,8 @@ namespace GfxUIMetro.Options
         /// </summary>
         public static void SetDefaultStyle(KeyboardFocusChangedEventArgs e)
         {
-            if (myP != null)
-                myP.tbHotKeyError.Visibility = Visibility.Hidden;
+            if (current != null)
+                current.tbHotKeyError.Visibility = Visibility.Hidden;
         }
 
         /// <summary>

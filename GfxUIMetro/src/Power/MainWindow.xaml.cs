@@ -20,7 +20,7 @@ namespace GfxUIMetro.Power
         private bool bkupradiovalue;
 
         private bool _isActualCABCStateChanged = false;
-        public bool _IsActualCABCStateChanged
+        public bool IsActualCABCStateChanged
         {
             get
             {
@@ -95,10 +95,10 @@ namespace GfxUIMetro.Power
             // check if instance is passed.
             if ((uint)CPower.ServiceGetSet.CPOWERSERV_SET == cPower.IsServiceReq)
             {
-                CPower.Service serVice = cPower.curService;
+                CPower.Service service = cPower.curService;
 
                 // Call Panel Layer
-                if (serVice == CPower.Service.PowerPlan)
+                if (service == CPower.Service.PowerPlan)
                 {
                     cPower.powerInfo.SetCABC(bEnableCABC);
                 }
@@ -325,7 +325,7 @@ namespace GfxUIMetro.Power
             instancePower.curService = CPower.Service.PowerPlan;
             instancePower.PowerInstance = instancePower;
 
-            string strMessage = _IsActualCABCStateChanged ? Utils.LoadResource("PowerMessageBoxContent") : Utils.LoadResource("ApplyButtonConfirmationMessage");
+            string strMessage = IsActualCABCStateChanged ? Utils.LoadResource("PowerMessageBoxContent") : Utils.LoadResource("ApplyButtonConfirmationMessage");
 
             MessageBoxResult result = metroMsgBox.ShowDialog(Utils.LoadResource("AppmodeSelectionTitle"), strMessage, true, 15, Utils.LoadResource("ApplyButtonRevertMessage"));
 

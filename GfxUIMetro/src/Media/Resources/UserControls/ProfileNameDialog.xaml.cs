@@ -56,7 +56,7 @@ namespace GfxUIMetro.Media.Resources.UserControls
             {
                 this.textBoxProfileName.IsReadOnly = true;
             }
-            Owner = MainWindow.myP;
+            Owner = MainWindow.Current;
         }
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
