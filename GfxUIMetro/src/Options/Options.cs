@@ -132,27 +132,27 @@ namespace GfxUIMetro.Options
             // published against an unchanged field.
             add
             {
-                StateChangedDelegate statesEventHandler2;
-                StateChangedDelegate statesEventHandler = StateChanged;
+                StateChangedDelegate expected;
+                StateChangedDelegate current = StateChanged;
                 do
                 {
-                    statesEventHandler2 = statesEventHandler;
-                    StateChangedDelegate statesEventHandler3 = (StateChangedDelegate)System.Delegate.Combine(statesEventHandler2, value);
-                    statesEventHandler = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, statesEventHandler3, statesEventHandler2);
+                    expected = current;
+                    StateChangedDelegate updated = (StateChangedDelegate)System.Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, updated, expected);
                 }
-                while ((object)statesEventHandler != (object)statesEventHandler2);
+                while ((object)current != (object)expected);
             }
             remove
             {
-                StateChangedDelegate statesEventHandler2;
-                StateChangedDelegate statesEventHandler = StateChanged;
+                StateChangedDelegate expected;
+                StateChangedDelegate current = StateChanged;
                 do
                 {
-                    statesEventHandler2 = statesEventHandler;
-                    StateChangedDelegate statesEventHandler3 = (StateChangedDelegate)System.Delegate.Remove(statesEventHandler2, value);
-                    statesEventHandler = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, statesEventHandler3, statesEventHandler2);
+                    expected = current;
+                    StateChangedDelegate updated = (StateChangedDelegate)System.Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, updated, expected);
                 }
-                while ((object)statesEventHandler != (object)statesEventHandler2);
+                while ((object)current != (object)expected);
             }
         }
 

@@ -69,29 +69,29 @@ namespace GfxUIMetro.Power
                 // Lock-free subscribe: read the current list, build the combined one and publish
                 // it only if no other thread replaced the field meanwhile; otherwise retry with
                 // the list CompareExchange returned.
-                StateChangedDelegate statesEventHandler2;
-                StateChangedDelegate statesEventHandler = StateChanged;
+                StateChangedDelegate expected;
+                StateChangedDelegate current = StateChanged;
                 do
                 {
-                    statesEventHandler2 = statesEventHandler;
-                    StateChangedDelegate statesEventHandler3 = (StateChangedDelegate)Delegate.Combine(statesEventHandler2, value);
-                    statesEventHandler = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, statesEventHandler3, statesEventHandler2);
+                    expected = current;
+                    StateChangedDelegate updated = (StateChangedDelegate)Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, updated, expected);
                 }
-                while ((object)statesEventHandler != (object)statesEventHandler2);
+                while ((object)current != (object)expected);
             }
             remove
             {
                 // Same retry loop as add, using Delegate.Remove; removing a handler that was never
                 // added leaves the list unchanged.
-                StateChangedDelegate statesEventHandler2;
-                StateChangedDelegate statesEventHandler = StateChanged;
+                StateChangedDelegate expected;
+                StateChangedDelegate current = StateChanged;
                 do
                 {
-                    statesEventHandler2 = statesEventHandler;
-                    StateChangedDelegate statesEventHandler3 = (StateChangedDelegate)Delegate.Remove(statesEventHandler2, value);
-                    statesEventHandler = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, statesEventHandler3, statesEventHandler2);
+                    expected = current;
+                    StateChangedDelegate updated = (StateChangedDelegate)Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange<StateChangedDelegate>(ref StateChanged, updated, expected);
                 }
-                while ((object)statesEventHandler != (object)statesEventHandler2);
+                while ((object)current != (object)expected);
             }
         }
 
