@@ -34,31 +34,31 @@ namespace GfxUIMetro.Options
             for (uint i = 0; NumIntelAdapters < strVendorID.Length && Win32API.EnumDisplayDevices(null, i, ref ddAdapter, 0); i++)
             {
                 // We only count Intel adapters.
-                string szVendor = ddAdapter.DeviceID;
+                string hardwareId = ddAdapter.DeviceID;
                 string strValue = null;
-                int j = 0;
+                int position = 0;
 
 
-                j = szVendor.IndexOf("VEN_");
-                if ((j + 7) <= szVendor.Length)
+                position = hardwareId.IndexOf("VEN_");
+                if ((position + 7) <= hardwareId.Length)
                 {
-                    strValue = szVendor.Substring(j + 4, 4);
+                    strValue = hardwareId.Substring(position + 4, 4);
                     if (strValue.Equals("8086"))
                     {
                         this.NumIntelAdapters++;
-                        if (j != -1)
+                        if (position != -1)
                         {
-                            strVendorID[NumIntelAdapters - 1] = szVendor.Substring(j + 4, 4);
+                            strVendorID[NumIntelAdapters - 1] = hardwareId.Substring(position + 4, 4);
                         }
-                        j = szVendor.IndexOf("DEV_");
-                        if (j != -1)
+                        position = hardwareId.IndexOf("DEV_");
+                        if (position != -1)
                         {
-                            strDeviceID[NumIntelAdapters - 1] = szVendor.Substring(j + 4, 4);
+                            strDeviceID[NumIntelAdapters - 1] = hardwareId.Substring(position + 4, 4);
                         }
-                        j = szVendor.IndexOf("REV_");
-                        if (j != -1)
+                        position = hardwareId.IndexOf("REV_");
+                        if (position != -1)
                         {
-                            strHWRevisionID[NumIntelAdapters - 1] = szVendor.Substring(j + 4, 2);
+                            strHWRevisionID[NumIntelAdapters - 1] = hardwareId.Substring(position + 4, 2);
                         }
                         strAdapterName[NumIntelAdapters - 1] = ddAdapter.DeviceString;
                         string strFileVersion = ServiceLibrary.Utils.GetFileVersion();

@@ -137,9 +137,9 @@ namespace GfxUIMetro.Options
             // This cast cannot fail here, because the only caller runs this method after an is
             // CInformation check.
             CInformation information = (CInformation)aService;
-            CDevice dummyID = new CDevice();
+            CDevice availableDevices = new CDevice();
             CSystemConfig systemcfg = new CSystemConfig();
-            CDeviceInfo tvConfig = new CDeviceInfo();
+            CDeviceInfo deviceInfo = new CDeviceInfo();
             // Receives the device bitmask of every available display, and is later handed
             // unchanged to Utils.SetALL_DEV_IDs.
             uint allDevID;
@@ -158,7 +158,7 @@ namespace GfxUIMetro.Options
                 string strNotAvailable = Utils.LoadResource("NotAvailable");
                 string strReportNotAvailable = Utils.LoadResource("ReportNotAvailable");
                 // Holds the single-bit device mask of the current loop step.
-                int count = 1;
+                int deviceBit = 1;
 
 
 
@@ -175,9 +175,9 @@ namespace GfxUIMetro.Options
                     // Get Various Information related to Display
                     //-----------------
 
-                    bool getDeviceStatusdummyID = information.dispInfo.GetAvailableDevices(ref dummyID);
+                    bool gotAvailableDevices = information.dispInfo.GetAvailableDevices(ref availableDevices);
 
-                    allDevID = dummyID.U32DeviceID;
+                    allDevID = availableDevices.U32DeviceID;
 
                     // The system configuration supplies DispCfg[0] and DispCfg[1], whose device
                     // IDs decide which displays are marked active.
@@ -185,20 +185,20 @@ namespace GfxUIMetro.Options
 
                     // If either query fails, the per-display scan is skipped and nDisplays stays
                     // 0. The adapter, OS, memory and BIOS sections after the scan still run.
-                    if (getDeviceStatusdummyID && getConfiguration)
+                    if (gotAvailableDevices && getConfiguration)
                     {
                     for (int i = 0; i < MAX_DISPLAYS; i++)
                     {
-                        // Example: at i = 3 count becomes 8. With an available mask of 0x0B (bits
+                        // Example: at i = 3 deviceBit becomes 8. With an available mask of 0x0B (bits
                         // 0, 1 and 3) the test below passes, while i = 2 (mask 4) is skipped.
-                        count = (1 << i);
+                        deviceBit = (1 << i);
 
-                        if (0 != (dummyID.U32DeviceID & count))
+                        if (0 != (availableDevices.U32DeviceID & deviceBit))
                         {
                             // EdidData is shared by all devices. Its device ID is set and its
                             // block index reset to 0 before each read, so the data from the
                             // previous device is overwritten.
-                            information.EdidData.DsiplayDev.U32DeviceID = (uint)count;
+                            information.EdidData.DsiplayDev.U32DeviceID = (uint)deviceBit;
                             information.EdidData.U32EDIDBlock = 0;
 
                             bool getEDIDBlock = information.EdidInfo.GetEDIDBlock(ref information.EdidData);
@@ -208,13 +208,13 @@ namespace GfxUIMetro.Options
                                 // DisplayInfo and ReportInfo are parallel arrays indexed by
                                 // nDisplays. nDisplays grows at most once per bit, so the index
                                 // never passes 15.
-                                information.DisplayInfo[information.nDisplays].i32Device = count;
-                                information.ReportInfo[information.nDisplays].i32Device = count;
+                                information.DisplayInfo[information.nDisplays].i32Device = deviceBit;
+                                information.ReportInfo[information.nDisplays].i32Device = deviceBit;
 
                                 // A display is active when its bit equals the device ID of either
-                                // of the first two configuration entries. For example, count 2
+                                // of the first two configuration entries. For example, deviceBit 2
                                 // with DispCfg[1] holding device 2 marks it active.
-                                if (count == systemcfg.DispCfg[0].DisplayDev.U32DeviceID || count == systemcfg.DispCfg[1].DisplayDev.U32DeviceID)
+                                if (deviceBit == systemcfg.DispCfg[0].DisplayDev.U32DeviceID || deviceBit == systemcfg.DispCfg[1].DisplayDev.U32DeviceID)
                                 {
                                     information.ReportInfo[information.nDisplays].bActive = true;
                                 }
@@ -226,12 +226,12 @@ namespace GfxUIMetro.Options
                                 // Used here only for the DFP test that sets eDFPDevType; the
                                 // device is classified again further down for the device-type
                                 // text.
-                                CDevice dev = new CDevice((uint)count);
+                                CDevice dev = new CDevice((uint)deviceBit);
 
                                 if (dev.IsDFP())
                                 {
-                                    tvConfig.DisplayDev.U32DeviceID = (uint)count;
-                                    bool getDisplayDeviceInfo = information.dispInfo.GetDisplayDeviceInfo(ref tvConfig);
+                                    deviceInfo.DisplayDev.U32DeviceID = (uint)deviceBit;
+                                    bool getDisplayDeviceInfo = information.dispInfo.GetDisplayDeviceInfo(ref deviceInfo);
                                     // Standard DFP is the default and changes only if the
                                     // device-info query succeeds. bIsDisplayLinkDevice is checked
                                     // before bIsHDMIDevice, so a device with both flags set gets
@@ -239,12 +239,12 @@ namespace GfxUIMetro.Options
                                     information.ReportInfo[information.nDisplays].eDFPDevType = Utils.DFP_TYPES.DFP_STANDARD_DFP;
                                     if (getDisplayDeviceInfo)
                                     {
-                                        if (tvConfig.bIsDisplayLinkDevice)
+                                        if (deviceInfo.bIsDisplayLinkDevice)
                                         {
                                             information.ReportInfo[information.nDisplays].eDFPDevType = Utils.DFP_TYPES.DISPLAY_LINK_DEVICE;
                                         }
 
-                                        else if (tvConfig.bIsHDMIDevice)
+                                        else if (deviceInfo.bIsHDMIDevice)
                                         {
                                             information.ReportInfo[information.nDisplays].eDFPDevType = Utils.DFP_TYPES.HDMI_DEVICE;
                                         }
@@ -300,7 +300,7 @@ namespace GfxUIMetro.Options
                                 information.ReportInfo[information.nDisplays].strConnectorInfo = strReportNotAvailable;
                                 information.DisplayInfo[information.nDisplays].strConnectorInfo = strNotAvailable;
                                 // The connector query is keyed by the same single-bit device ID.
-                                connector.DisplayDev.U32DeviceID = (uint)count;
+                                connector.DisplayDev.U32DeviceID = (uint)deviceBit;
                                 bool connect = information.dispInfo.GetConnectorInfo(ref connector);
                                 string ConnectorString = "";
                                 string ReportConnString = "";
@@ -384,40 +384,40 @@ namespace GfxUIMetro.Options
                                 // A second classification chooses the device-type text. Its order
                                 // is DFP, then LFP, then CRT, then TV, and a device matching none
                                 // keeps the Unknown text.
-                                CDevice cDev = new CDevice((uint)count);
+                                CDevice cDev = new CDevice((uint)deviceBit);
                                 string deviceType = Utils.LoadResource("Unknown");
                                 string reportDeviceType = Utils.LoadResource("ReportUnknown");
                                 if (cDev.IsDFP())
                                 {
-                                    tvConfig.DisplayDev.U32DeviceID = (uint)count;
+                                    deviceInfo.DisplayDev.U32DeviceID = (uint)deviceBit;
                                     // The device-info query is repeated for the same device,
-                                    // because tvConfig may have been left from another device.
-                                    bool getTvDeviceInfo = information.dispInfo.GetDisplayDeviceInfo(ref tvConfig);
-                                    if (getTvDeviceInfo)
+                                    // because deviceInfo may have been left from another device.
+                                    bool getDfpDeviceInfo = information.dispInfo.GetDisplayDeviceInfo(ref deviceInfo);
+                                    if (getDfpDeviceInfo)
                                     {
                                         // A DFP is labelled HDMI or DVI from bIsHDMIDevice.
                                         // bIsDPDevice is then checked, and if set it replaces that
                                         // label with the DisplayPort text and records the bit in
                                         // usbid. A device with both flags therefore has its bit
                                         // stored in hdmiid or dfpid and also in usbid.
-                                        if (tvConfig.bIsHDMIDevice)
+                                        if (deviceInfo.bIsHDMIDevice)
                                         {
                                             deviceType = Utils.LoadResource("DeviceHDMI");
                                             reportDeviceType = Utils.LoadResource("ReportDeviceHDMI");
-                                            hdmiid = (uint)count;
+                                            hdmiid = (uint)deviceBit;
                                         }
                                         else
                                         {
                                             deviceType = Utils.LoadResource("DeviceDVI");
                                             reportDeviceType = Utils.LoadResource("ReportDeviceDVI");
-                                            dfpid = (uint)count;
+                                            dfpid = (uint)deviceBit;
                                         }
 
-                                        if (tvConfig.bIsDPDevice)
+                                        if (deviceInfo.bIsDPDevice)
                                         {
                                             deviceType = Utils.LoadResource("ConnectorDisplayPort");
                                             reportDeviceType = Utils.LoadResource("ReportConnectorDisplayPort");
-                                            usbid = (uint)count;
+                                            usbid = (uint)deviceBit;
                                         }
                                     }
 
@@ -535,9 +535,9 @@ namespace GfxUIMetro.Options
 
                                 // The returned count only decides whether a mode list is built;
                                 // the loop below walks modeList.Modes.Count.
-                                uint count1 = information.EdidData.GetEDIDModes(ref modeList, information.EdidData.DsiplayDev.U32DeviceID);
+                                uint modeCount = information.EdidData.GetEDIDModes(ref modeList, information.EdidData.DsiplayDev.U32DeviceID);
 
-                                if (0 != count1)
+                                if (0 != modeCount)
                                 {
                                     // The strings start as null, and += on a null string appends
                                     // as if it were empty. Each mode adds one line in the form "H
@@ -551,13 +551,13 @@ namespace GfxUIMetro.Options
                                     String strmodeInfoHz = Utils.LoadResource("InformationModeInfoHz");
                                     String reportModeInfoHz = Utils.LoadResource("ReportInformationModeInfoHz");
 
-                                    for (int i1 = 0; i1 < modeList.Modes.Count; i1++)
+                                    for (int modeIndex = 0; modeIndex < modeList.Modes.Count; modeIndex++)
                                     {
                                         string strScanRate = null;
 
                                         // A BScanrate of 1 means interlaced; any other value is
                                         // treated as progressive.
-                                        if (1 == modeList.Modes[i1].BScanrate)
+                                        if (1 == modeList.Modes[modeIndex].BScanrate)
                                         {
                                             strScanRate = Utils.LoadResource("Interlaced");
                                         }
@@ -570,12 +570,12 @@ namespace GfxUIMetro.Options
                                         // number with group separators. For example, 1920, 1080
                                         // and 59.94 progressive become "1920 <by> 1080
                                         // (60<Progressive> <Hz>)".
-                                        displayModes += modeList.Modes[i1].U16HzRes.ToString(CultureInfo.InvariantCulture) + " " + strmodeInfoBy + " " +
-                                        modeList.Modes[i1].U16VtRes.ToString(CultureInfo.InvariantCulture) + " (" + modeList.Modes[i1].fRefreshRate.ToString("n0",
+                                        displayModes += modeList.Modes[modeIndex].U16HzRes.ToString(CultureInfo.InvariantCulture) + " " + strmodeInfoBy + " " +
+                                        modeList.Modes[modeIndex].U16VtRes.ToString(CultureInfo.InvariantCulture) + " (" + modeList.Modes[modeIndex].fRefreshRate.ToString("n0",
                                         CultureInfo.InvariantCulture) + strScanRate + " " + strmodeInfoHz + ")\n";
 
-                                        reportDisplayModes += modeList.Modes[i1].U16HzRes.ToString(CultureInfo.InvariantCulture) + " " + reportModeInfoBy + " " +
-                                        modeList.Modes[i1].U16VtRes.ToString(CultureInfo.InvariantCulture) + " (" + modeList.Modes[i1].fRefreshRate.ToString("n0",
+                                        reportDisplayModes += modeList.Modes[modeIndex].U16HzRes.ToString(CultureInfo.InvariantCulture) + " " + reportModeInfoBy + " " +
+                                        modeList.Modes[modeIndex].U16VtRes.ToString(CultureInfo.InvariantCulture) + " (" + modeList.Modes[modeIndex].fRefreshRate.ToString("n0",
                                         CultureInfo.InvariantCulture) + strScanRate + " " + reportModeInfoHz + ")\n";
 
                                     }
