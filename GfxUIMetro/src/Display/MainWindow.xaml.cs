@@ -252,7 +252,7 @@ namespace GfxUIMetro.Display
 
                 UpdateUI(bIsFirstTimeInitialize);
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
@@ -387,7 +387,7 @@ namespace GfxUIMetro.Display
             {
                 RefreshTimer.Start();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 

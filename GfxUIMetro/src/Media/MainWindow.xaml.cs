@@ -818,7 +818,7 @@ namespace GfxUIMetro.Media
                 BitmapSource source = GetWPFBitmapImageSource(m_Color.Outbitmap);
                 livePreviewWindow.Source = source;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 bool bLog = Utils.bShowException;
             }
