@@ -8,7 +8,7 @@ using Monitor = GfxUIMetro.Display.Monitor;
 namespace GfxUIMetro.Tests
 {
     /// <summary>
-    /// The Display page's jobs that need no WPF, on the stand-in's machine: built-in panel (primary)
+    /// What the Display page does without WPF, on the stand-in's machine: built-in panel (primary)
     /// and HDMI monitor extended at 1920 x 1080, DisplayPort monitor connected but off.
     /// </summary>
     [Collection("FakeDriver")]
