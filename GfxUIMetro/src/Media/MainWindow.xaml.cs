@@ -362,7 +362,7 @@ namespace GfxUIMetro.Media
             }
         }
 
-        private void comboMediaProfileSelector_SelectionChanged(object sender, RoutedEventArgs e)
+        private void ProfileRadioButtonChecked(object sender, RoutedEventArgs e)
         {
             Profile.RadioButtonSelectionChanged();
         }
