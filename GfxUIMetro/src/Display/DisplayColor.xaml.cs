@@ -38,7 +38,7 @@ namespace GfxUIMetro.Display
         public ServiceLibrary.CDevice device;
         private int SelectedIndex = 0;
         private MonitorModeList mmlParent = null;
-        public MonitorControlsInPanel mmciParent = null;
+        public MonitorControlsInPanel mcipParent = null;
         private ColorUtils.CColor backupInstanceColor;
         public ColorUtils.CColor backupAppliedInstanceColor;
         #endregion
@@ -50,7 +50,7 @@ namespace GfxUIMetro.Display
 
             this.device = device;
             this.mmlParent = monitorModeList;
-            this.mmciParent = monitorControlsInPanel;
+            this.mcipParent = monitorControlsInPanel;
             this.dspSettings = new ColorUtils.DisplaySettings();
             this.colorData = this.dspSettings.colorData;
             this.dspSettings.StatesChanged += new ColorUtils.DisplaySettings.StateChangedDelegate(StatesChanged);
@@ -248,9 +248,9 @@ namespace GfxUIMetro.Display
             if (this.instanceColor != null && this.instanceColor.Brightness != null)
             {
                 DisplayColor.EnumUIColorIndex colorIndex = (DisplayColor.EnumUIColorIndex)SelectedIndex;
-                if (this.mmciParent.parent.parent.bInternalUpdate == false)
+                if (this.mcipParent.parent.parent.bInternalUpdate == false)
                 {
-                    this.mmciParent.parent.parent.AnimateApply();
+                    this.mcipParent.parent.parent.AnimateApply();
                     this.btnColorRestoreDefaults.IsEnabled = true;
                 }
                 else
@@ -293,9 +293,9 @@ namespace GfxUIMetro.Display
             if (this.instanceColor != null && this.instanceColor.Contrast != null)
             {
                 DisplayColor.EnumUIColorIndex colorIndex = (DisplayColor.EnumUIColorIndex)SelectedIndex;
-                if (this.mmciParent.parent.parent.bInternalUpdate == false)
+                if (this.mcipParent.parent.parent.bInternalUpdate == false)
                 {
-                    this.mmciParent.parent.parent.AnimateApply();
+                    this.mcipParent.parent.parent.AnimateApply();
                     this.btnColorRestoreDefaults.IsEnabled = true;
                 }
                 else
@@ -350,9 +350,9 @@ namespace GfxUIMetro.Display
             if (this.instanceColor != null && this.instanceColor.Gamma != null)
             {
                 DisplayColor.EnumUIColorIndex colorIndex = (DisplayColor.EnumUIColorIndex)SelectedIndex;
-                if (this.mmciParent.parent.parent.bInternalUpdate == false)
+                if (this.mcipParent.parent.parent.bInternalUpdate == false)
                 {
-                    this.mmciParent.parent.parent.AnimateApply();
+                    this.mcipParent.parent.parent.AnimateApply();
                     this.btnColorRestoreDefaults.IsEnabled = true;
                 }
                 else
@@ -411,7 +411,7 @@ namespace GfxUIMetro.Display
 
                 this.colorData.IsServiceReq = 2;
                 this.dspSettings.DisplayInstance = this.dspSettings;
-                this.mmciParent.parent.parent.bInternalUpdate = true;
+                this.mcipParent.parent.parent.bInternalUpdate = true;
                 this.sliderDisplayGamma.Value = instanceColor.Gamma.I32DefaultValue / 100f;
                 this.textboxDisplayGammaValue.Content = sliderDisplayGamma.Value.ToString("n2", CultureInfo.CurrentCulture);
                 this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32DefaultValue;
@@ -419,8 +419,8 @@ namespace GfxUIMetro.Display
                 this.btnColorRestoreDefaults.IsEnabled = false;
                 this.RGBImage.IsChecked = true;
             }
-            this.mmciParent.parent.parent.bInternalUpdate = false;
-            this.mmciParent.parent.parent.AnimateApply();
+            this.mcipParent.parent.parent.bInternalUpdate = false;
+            this.mcipParent.parent.parent.AnimateApply();
         }
 
         private void BtnWhiteClick(object sender, RoutedEventArgs e)
@@ -429,7 +429,7 @@ namespace GfxUIMetro.Display
             this.RGBImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
-                this.mmciParent.parent.parent.bInternalUpdate = true;
+                this.mcipParent.parent.parent.bInternalUpdate = true;
 
                 if (this.instanceColor.Gamma.IsAllColorChannelsValueSame() == false ||
                     this.instanceColor.Brightness.IsAllColorChannelsValueSame() == false ||
@@ -442,14 +442,14 @@ namespace GfxUIMetro.Display
 
                     UpdateSliderValuesAndDisplayColor(true);
 
-                    this.mmciParent.parent.parent.AnimateApply();
+                    this.mcipParent.parent.parent.AnimateApply();
                 }
                 else
                 {
                     UpdateSliderValuesAndDisplayColor(false);
                 }
             }
-            this.mmciParent.parent.parent.bInternalUpdate = false;
+            this.mcipParent.parent.parent.bInternalUpdate = false;
         }
 
         private void UpdateSliderValuesAndDisplayColor(bool setColor)
@@ -472,12 +472,12 @@ namespace GfxUIMetro.Display
             this.redImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
-                this.mmciParent.parent.parent.bInternalUpdate = true;
+                this.mcipParent.parent.parent.bInternalUpdate = true;
                 this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[0] / 100f;
                 this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[0];
                 this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[0];
             }
-            this.mmciParent.parent.parent.bInternalUpdate = false;
+            this.mcipParent.parent.parent.bInternalUpdate = false;
         }
 
         private void BtnGreenClick(object sender, RoutedEventArgs e)
@@ -486,12 +486,12 @@ namespace GfxUIMetro.Display
             this.greenImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
-                this.mmciParent.parent.parent.bInternalUpdate = true;
+                this.mcipParent.parent.parent.bInternalUpdate = true;
                 this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[1] / 100f;
                 this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[1];
                 this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[1];
             }
-            this.mmciParent.parent.parent.bInternalUpdate = false;
+            this.mcipParent.parent.parent.bInternalUpdate = false;
         }
 
         private void BtnBlueClick(object sender, RoutedEventArgs e)
@@ -500,12 +500,12 @@ namespace GfxUIMetro.Display
             this.blueImage.IsChecked = true;
             if (this.instanceColor != null && this.instanceColor.Gamma != null && this.instanceColor.Brightness != null && this.instanceColor.Contrast != null)
             {
-                this.mmciParent.parent.parent.bInternalUpdate = true;
+                this.mcipParent.parent.parent.bInternalUpdate = true;
                 this.sliderDisplayGamma.Value = instanceColor.Gamma.I32CurrentValues[2] / 100f;
                 this.sliderDisplayBrightness.Value = instanceColor.Brightness.I32CurrentValues[2];
                 this.sliderDisplayContrast.Value = instanceColor.Contrast.I32CurrentValues[2];
             }
-            this.mmciParent.parent.parent.bInternalUpdate = false;
+            this.mcipParent.parent.parent.bInternalUpdate = false;
         }
         #endregion
         #region UI Layout
