@@ -372,20 +372,20 @@ namespace BTWUIExt
             m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  strResourcePath:" + resourcePath + " iconIndex:" + unknownIconIndex );
 
             //
-            //  Create Resources beside the application if it doesnt exist
-            //
-            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory Resources");
-            DirectoryInfo resourceDir = new DirectoryInfo(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\Resources\\");
-            IntPtr hIcon = IntPtr.Zero;
-            resourceDir.Create();     // This will silently not create if directory exists
-            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory Resources - created");
-
-
-            //
             //  Get application assembly path
             //
             string applicationAssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
             string appPath = Path.GetDirectoryName(applicationAssemblyPath);
+
+            //
+            //  Create Resources beside the application if it doesnt exist
+            //
+            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory Resources");
+            DirectoryInfo resourceDir = new DirectoryInfo(appPath + "\\Resources\\");
+            IntPtr hIcon = IntPtr.Zero;
+            resourceDir.Create();     // This will silently not create if directory exists
+            m_btwConfig.ODS(false, "MainWindow.UICustomizeIcons.  Creating Directory Resources - created");
+
             bool bRetVal = false;
 
             //
